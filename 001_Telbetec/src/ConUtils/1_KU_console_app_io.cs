@@ -1,0 +1,7 @@
+namespace Telbetec.ConUtils
+{
+}
+namespace Telbetec.EvsafenApp
+{
+	
+}

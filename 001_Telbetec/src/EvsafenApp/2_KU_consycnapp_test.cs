@@ -1,0 +1,6 @@
+using Telbetec.RalriNex;
+using Telbetec.ConUtils;
+
+namespace Telbetec.EvsafenApp
+{
+}

@@ -1,0 +1,6 @@
+using Telbetec.RalriNex;
+using Telbetec.EvsafenApp;
+
+namespace Telbetec.EvsafenApp
+{
+}
