@@ -172,6 +172,7 @@ namespace PartnerServer
             this.listViewCM.TabIndex = 15;
             this.listViewCM.UseCompatibleStateImageBehavior = false;
             this.listViewCM.View = System.Windows.Forms.View.Details;
+            this.listViewCM.ItemSelectionChanged += new System.Windows.Forms.ListViewItemSelectionChangedEventHandler(this.listViewCM_ItemSelectionChanged);
             // 
             // Handletxt
             // 

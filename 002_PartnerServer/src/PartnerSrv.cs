@@ -22,7 +22,7 @@ namespace PartnerServer
             if (!AddOk)
                 System.IO.Directory.CreateDirectory(directorTempBopnuri);
 
-            sd = Application.StartupPath + "\\temp\\";
+            sd = System.IO.Path.Combine(Application.StartupPath, "temp") + System.IO.Path.DirectorySeparatorChar;
             AddOk = System.IO.Directory.Exists(sd);
             if (!AddOk)
                 System.IO.Directory.CreateDirectory(sd);
@@ -51,10 +51,10 @@ namespace PartnerServer
         private string fDepartmentdbfile;
         private string fPLUdbfile;
         private string fFileIdxdbfile;
-        private string directorBonuri = Application.StartupPath + "\\Bonuri";
-        private string directorTempBopnuri = Application.StartupPath + "\\BonuriTemp";
-        private string fisierBonuri = Application.StartupPath + "\\cashfile.inp";
-        private string fisierNumarBon = Application.StartupPath + "\\Bonuri\\bonok.txt";
+        private string directorBonuri = System.IO.Path.Combine(Application.StartupPath, "Bonuri");
+        private string directorTempBopnuri = System.IO.Path.Combine(Application.StartupPath, "BonuriTemp");
+        private string fisierBonuri = System.IO.Path.Combine(Application.StartupPath, "cashfile.inp");
+        private string fisierNumarBon = System.IO.Path.Combine(Application.StartupPath, "Bonuri", "bonok.txt");
         private string lastFile = "";
         private DateTime _lastWrite = DateTime.Now.AddMinutes(-1);
 
@@ -225,7 +225,7 @@ namespace PartnerServer
         private uint curHandle = 0;
         private RadioButton checkButton = null;
         private ListViewItem FCurItem = null;
-        RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+        RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
 
         private void SetCcontrolEnabled(Boolean AEnabled)
         {
@@ -484,8 +484,8 @@ namespace PartnerServer
         {
             try
             {
-                if (System.IO.File.Exists(Application.StartupPath + "\\log.txt"))
-                    System.IO.File.Delete(Application.StartupPath + "\\log.txt");
+                if (System.IO.File.Exists(System.IO.Path.Combine(Application.StartupPath, "log.txt")))
+                    System.IO.File.Delete(System.IO.Path.Combine(Application.StartupPath, "log.txt"));
 
                 // The callbacks are kept in fields so the delegates given to the native driver are
                 // not collected while it still holds them.
@@ -527,9 +527,9 @@ namespace PartnerServer
 
                 // The saved activation code is loaded here. Without this file the licence text is
                 // empty and printing is blocked once a serial is known.
-                if (System.IO.File.Exists(Application.StartupPath + "\\licenta.txt"))
+                if (System.IO.File.Exists(System.IO.Path.Combine(Application.StartupPath, "licenta.txt")))
                 {
-                    licenta = System.IO.File.ReadAllText(Application.StartupPath + "\\licenta.txt");
+                    licenta = System.IO.File.ReadAllText(System.IO.Path.Combine(Application.StartupPath, "licenta.txt"));
                     textBox_Licenta.Text = licenta;
                 }
                 
@@ -574,6 +574,13 @@ namespace PartnerServer
             this.WindowState = FormWindowState.Normal;
             this.Activate();
             this.Show();
+        }
+        protected override void WndProc(ref Message m)
+        {
+            // A second start sends this message to bring the running copy forward.
+            if (m.Msg == ServerInstance.MessageID)
+                notifyIcon_Click(this, EventArgs.Empty);
+            base.WndProc(ref m);
         }
         private void toolStripStatusLabel_Click(object sender, EventArgs e)
         {
@@ -715,12 +722,12 @@ namespace PartnerServer
             
             // Creating the file first is not needed for WriteAllText, which creates or overwrites
             // it. The new code takes effect at the next command file.
-            if(!System.IO.File.Exists(Application.StartupPath + "\\licenta.txt"))
+            if(!System.IO.File.Exists(System.IO.Path.Combine(Application.StartupPath, "licenta.txt")))
             {
-                System.IO.FileStream fs = System.IO.File.Create(Application.StartupPath + "\\licenta.txt");
+                System.IO.FileStream fs = System.IO.File.Create(System.IO.Path.Combine(Application.StartupPath, "licenta.txt"));
                 fs.Close();
             }
-            System.IO.File.WriteAllText(Application.StartupPath + "\\licenta.txt", textBox_Licenta.Text);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(Application.StartupPath, "licenta.txt"), textBox_Licenta.Text);
             licenta = textBox_Licenta.Text;
         }
 
@@ -793,7 +800,7 @@ namespace PartnerServer
 
         private void linkLabel_Documentatie_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            string fisierDocumentatie = Application.StartupPath + "\\Documentatie.pdf";
+            string fisierDocumentatie = System.IO.Path.Combine(Application.StartupPath, "Documentatie.pdf");
             if (System.IO.File.Exists(fisierDocumentatie))
                 System.Diagnostics.Process.Start(fisierDocumentatie);
         }
@@ -830,7 +837,7 @@ namespace PartnerServer
                     // without padding. For example, 9:05:03.042 gives "95342". Different times can
                     // therefore give the same name, and the "1" prefix below only resolves a
                     // single clash.
-                    String fisierDestinatie = directorTempBonuri + "\\" + DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + DateTime.Now.Millisecond.ToString();
+                    String fisierDestinatie = System.IO.Path.Combine(directorTempBonuri, DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + DateTime.Now.Millisecond.ToString());
 
                     AddOk = System.IO.File.Exists(fisierDestinatie);
                     if (AddOk)
@@ -1489,7 +1496,7 @@ namespace PartnerServer
         {
             try
             {
-                string Fisiergraf = Application.StartupPath + "\\erori.log";
+                string Fisiergraf = System.IO.Path.Combine(Application.StartupPath, "erori.log");
                 List<string> inregistrari = new List<string>();
                 inregistrari.Add(DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString() + " - " + operatie + " -> " + eroare);
                 System.IO.File.AppendAllLines(Fisiergraf, inregistrari.ToArray());
