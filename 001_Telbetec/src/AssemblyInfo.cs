@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 // General Information about an assembly is controlled through the following 
@@ -20,3 +21,4 @@ using System.Runtime.InteropServices;
 [assembly: CLSCompliant (true)]
 [assembly: ComVisible (true)]
 [assembly: BestFitMapping (true)]
+[assembly: InternalsVisibleTo ("Tests")]

@@ -1,6 +1,7 @@
 using System.Text;
 using System.Reflection;
 using Telbetec.Utils;
+using Telbetec.RalriNex;
 
 namespace Telbetec.ConUtils
 {

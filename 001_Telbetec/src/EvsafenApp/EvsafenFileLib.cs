@@ -426,7 +426,7 @@ namespace Telbetec.EvsafenApp
         protected virtual CDataFile OpenInputFile(string f_FileName)
         {
             CDataFile dataFile = new CDataFile();
-            if (dataFile.OpenFile(f_FileName, m_Encoding) != eResult.OK)
+            if (dataFile.OpenFile(f_FileName, m_Encoding) != eGRetVal.AllOk)
             {
                 return null;
             }
@@ -1151,17 +1151,17 @@ namespace Telbetec.EvsafenApp
             {
                 // set POS character encoding
                 string s2;
-                if (f_EcrClass.GetConfigValue("ecr_encoding", out s2) == eAppErrors.OK)
+                if (f_EcrClass.GetConfigValue("ecr_encoding", out s2) == eGRetVal.AllOk)
                 {
                     f_Encoding = s2;
                 }
 
-                if (f_EcrClass.GetConfigValue("dec_sep", out s2) == eAppErrors.OK)
+                if (f_EcrClass.GetConfigValue("dec_sep", out s2) == eGRetVal.AllOk)
                 {
                     m_DecimalSeparator = s2;
                 }
 
-                if (f_EcrClass.GetConfigValue("th_sep", out s2) == eAppErrors.OK)
+                if (f_EcrClass.GetConfigValue("th_sep", out s2) == eGRetVal.AllOk)
                 {
                     m_Th_Separator = s2;
                 }
@@ -1201,7 +1201,7 @@ namespace Telbetec.EvsafenApp
             {
                 // A per-table key "table_comm_name_<table>" on the POS side can rename the table
                 // used in the header.
-                if (m_EcrClass.GetConfigValue("table_comm_name_" + m_TableName, out ComTableName) == eAppErrors.OK)
+                if (m_EcrClass.GetConfigValue("table_comm_name_" + m_TableName, out ComTableName) == eGRetVal.AllOk)
                 {
                     m_TableName = ComTableName;
                 }

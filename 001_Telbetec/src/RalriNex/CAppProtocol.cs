@@ -1276,6 +1276,10 @@ internal abstract class CAppProtocol : IDisposable
         /// </summary>
         Internal1,
         /// <summary>
+        /// вызовы внутренних вспомогательных функций протокола
+        /// </summary>
+        Internal2,
+        /// <summary>
         /// вызовы вообще всех функций, в том числе и закрытых
         /// </summary>
         Debug,

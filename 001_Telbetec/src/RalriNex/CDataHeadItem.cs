@@ -255,6 +255,11 @@ namespace Telbetec.RalriNex
             return f_ErrorType;
         }
 
+        protected eGRetVal SetErrorTextInvalidData(eGRetVal f_ErrorType)
+        {
+            return SetErrorTextInvalidData(f_ErrorType, null);
+        }
+
         public void SetErrorTextInvalidData()
         {
             SetErrorTextInvalidData(eGRetVal.AnyError, GetDataForUser());

@@ -1820,7 +1820,7 @@ namespace Telbetec.RalriNex
 				{
 					// A reply code that is neither a negative nor a plain decimal number is tried
 					// once more as hexadecimal before the reply is rejected as an unknown error.
-					eGRetVal cEc = Telbetec.Utils.CHexNum.HexToNum(sErrNum, out ErrNum);
+					eGRetVal cEc = CHexNum.HexToNum(sErrNum, out ErrNum);
 					if (cEc != eGRetVal.AllOk) return SetLastError(eGRetVal.UnknownError, MakeErrorMessage(cX, f_CmdType, sErrNum));
 					sErrNum = CHexNum.NumToHex(ErrNum, 8);
 				}
@@ -2187,7 +2187,7 @@ namespace Telbetec.RalriNex
 				{
 					try
 					{
-						bw.Write(Telbetec.Utils.CHexNum.DecodeHexArrayToBin(recPacket));
+						bw.Write(CHexNum.DecodeHexArrayToBin(recPacket));
 					}
 					catch
 					{
@@ -2436,7 +2436,7 @@ namespace Telbetec.RalriNex
 				{
 					// The first packet carries the raw BMP header as hex; after it each SETREC
 					// carries one padded pixel row, numbered from 1.
-					s_MaxLogoX = Telbetec.Utils.CHexNum.EncodeBinToHex(br.ReadBytes(readLen)).ToString();
+					s_MaxLogoX = CHexNum.EncodeBinToHex(br.ReadBytes(readLen)).ToString();
 					readLen = (int)GrLineLen;
 				}
 				catch
@@ -2456,7 +2456,7 @@ namespace Telbetec.RalriNex
 					sb.Append('\t');
 					try
 					{
-						sb.Append(Telbetec.Utils.CHexNum.EncodeBinToHex(br.ReadBytes(readLen)));
+						sb.Append(CHexNum.EncodeBinToHex(br.ReadBytes(readLen)));
 					}
 					catch
 					{
@@ -2718,7 +2718,7 @@ namespace Telbetec.RalriNex
 			}
 			else 
 				// Zde nelze očekavat vyhodnocování parametrů f_Parameters.
-				LeaveFunction(cFncLev, result);
+				return LeaveFunction(cFncLev, result);
 
 			int currentTimeOut = m_CurrentApplicationPacketTimeOut;
 			if (cmdTableInfo.GetTableProperty("TimeOut", out int timeOut, GetMaxRecorClass) == eGRetVal.AllOk)

@@ -254,6 +254,7 @@ namespace Telbetec.RalriNex
 
 		public CConsoleLog(Boolean f_RemoveLastLineEd)
 		{
+			m_RemoveLastLineEd = f_RemoveLastLineEd;
 		}
 	}
 }

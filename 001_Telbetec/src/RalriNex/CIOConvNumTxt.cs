@@ -932,6 +932,14 @@ namespace Telbetec.RalriNex
           //                               decimal f_ErrorValue, bool f_SetMinMax)
 
         /// <summary>
+        /// As UserStrToNum with f_SetMinMax false: a value out of range is set to f_ErrorValue.
+        /// </summary>
+        public eGRetVal UserStrToNum(string f_StrNum, out decimal f_Number, decimal f_Min, decimal f_Max, decimal f_ErrorValue)
+        {
+            return UserStrToNum(f_StrNum, out f_Number, f_Min, f_Max, f_ErrorValue, false);
+        }
+
+        /// <summary>
         /// Analyses a string that contains barcodes. It tests the valid length as well as if it has numeric only characters.
         /// </summary>
         public static eGRetVal TestBarcode(string f_BarCode, int f_MaxLen)

@@ -120,6 +120,14 @@ namespace Telbetec.RalriNex
         } // public static string Substitue(string f_InputText, string[] f_SubstituteRules, bool f_LeftToRight, int f_MaxLen)
 
         /// <summary>
+        /// As above, with no length restriction.
+        /// </summary>
+        public static string Substitue(string f_InputText, string[] f_SubstituteRules, bool f_LeftToRight)
+        {
+            return Substitue(f_InputText, f_SubstituteRules, f_LeftToRight, int.MaxValue);
+        }
+
+        /// <summary>
         /// Changes a string using substitution rules and length restrictions.
         /// </summary>
         /// <param name="f_InputText">The input string to process.</param>

@@ -45,6 +45,10 @@ namespace Telbetec.RalriNex
         UnknownSomeHeaderItems = AnyWarning + 0x1001, 
         FilterNotSupportNZeroSale = AnyWarning + 0x1002,
         FilterNotSupportRangeNZeroSale = AnyWarning + 0x1003,
+        /// <summary>
+        /// A command was accepted and its reply carries data.
+        /// </summary>
+        CommandReturnReceiveData = AnyWarning + 0x1004,
         FilterOutOfRange = AnyWarning + 0x1101000,
         /// <summary>
         /// Warnings written as plain hex already carry the type bit: 0x24070001 &amp; 0x70000000 =
@@ -87,6 +91,7 @@ namespace Telbetec.RalriNex
         TableNotSupported = AnyError + 0x1001,
         FilterNotSupported = AnyError + 0x1002,
         TableRecordIsReadOnly = AnyError + 0x1003,
+        TableIndexIsReadOnly = AnyError + 0x1004,
         NotSupportedValue = AnyError + 0x5001,
         InternalErrorTableInfo = AnyError + 0x70001,
 
@@ -99,6 +104,7 @@ namespace Telbetec.RalriNex
         AlreadyConnected = AnyError + 0x300104, 
         CommunicationInProgress = AnyError + 0x300105,
         IncorrectEcrState = AnyError + 0x300106, 
+        WrongState = AnyError + 0x300107,
      
         CanNotSaveFileNotOpen = AnyError + 0x300201,
         InvalidCallOrder = AnyError + 0x300301,
@@ -123,6 +129,7 @@ namespace Telbetec.RalriNex
         ItemIndexValueOutOfRange = AnyError + 0x1140009,
         DataValueOutOfRange = AnyError + 0x114000A,
         ConfigValueOutOfRange = AnyError + 0x114000B,
+        ConverStringError = AnyError + 0x114000C,
         ReceiptModeNotGiven = AnyError + 0x1102001,
 
         Unknown_or_NA_Record = AnyError + 0x140001,
@@ -348,6 +355,11 @@ namespace Telbetec.RalriNex
         /// none of the three types uses.
         /// </summary>
         MainResultTypeMask = 0x70000000,
+        /// <summary>
+        /// Flag OR-ed onto a code that a low-level state check reported; it sits in the mask bit
+        /// no type uses, so such a code is graded as critical.
+        /// </summary>
+        LowLevel = 0x10000000,
 
         /// <summary>
         /// All 28 low bits are set, so these are the highest values of their type: 0x2FFFFFFF and
