@@ -86,14 +86,14 @@ namespace Telbetec.RalriNex
 			string[] dParam = new string[] { f_Name, f_Password };
 			EnterFunction(cFncLev, cFncName, dParam);
 
+			if (m_LinkProtocol == null)
+				return LeaveFunction(cFncLev, eGRetVal.EcrNotInitialised);
 			// Any link state other than AllOk for IsConnected is reported as already connected.
 			if (m_LinkProtocol.GetLinkInfo(eLinkStateInfoTypes.IsConnected) != eGRetVal.AllOk)
 				return LeaveFunction(cFncLev, eGRetVal.AlreadyConnected);
 
 			m_DeviceInfo = null;
 			GetMaxRecorClass.ClearAll();
-			if (m_LinkProtocol == null)
-				return LeaveFunction(cFncLev, eGRetVal.EcrNotInitialised);
 
 			eGRetVal result;
 			result = m_LinkProtocol.Connect();
