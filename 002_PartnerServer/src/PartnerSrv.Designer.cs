@@ -163,12 +163,12 @@ namespace PartnerServer
             this.ClerkID,
             this.Enabled,
             this.Conned});
-            this.listViewCM.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.listViewCM.Dock = System.Windows.Forms.DockStyle.Top;
             this.listViewCM.FullRowSelect = true;
             this.listViewCM.GridLines = true;
             this.listViewCM.Location = new System.Drawing.Point(3, 3);
             this.listViewCM.Name = "listViewCM";
-            this.listViewCM.Size = new System.Drawing.Size(530, 287);
+            this.listViewCM.Size = new System.Drawing.Size(530, 110);
             this.listViewCM.TabIndex = 15;
             this.listViewCM.UseCompatibleStateImageBehavior = false;
             this.listViewCM.View = System.Windows.Forms.View.Details;

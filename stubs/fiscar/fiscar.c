@@ -84,6 +84,17 @@ static ecr_t *connected(unsigned handle)
     return e;
 }
 
+/* The register a receipt line goes to: connected and with a receipt open, else NULL. */
+static ecr_t *in_receipt(unsigned handle)
+{
+    ecr_t *e = connected(handle);
+    if (e && !e->receipt_open) {
+        report_error(3, "No receipt open");
+        return NULL;
+    }
+    return e;
+}
+
 /* A receipt is opened by its first line. */
 static void open_receipt(ecr_t *e)
 {
@@ -212,13 +223,9 @@ int _PLUReturn(unsigned handle, int id, double qty, double inprice, const char *
 
 static int discount(unsigned handle, const char *label, double value)
 {
-    ecr_t *e = connected(handle);
+    ecr_t *e = in_receipt(handle);
     if (!e)
         return 0;
-    if (!e->receipt_open) {
-        report_error(3, "No receipt open");
-        return 0;
-    }
     e->total -= cents(value);
     print_line("%s  %s%lld.%02d", label, AMOUNT(-cents(value)));
     return 1;
@@ -230,13 +237,9 @@ int _Discountreduce(unsigned handle, double value) { return discount(handle, "DI
 
 int _Subtotal(unsigned handle)
 {
-    ecr_t *e = connected(handle);
+    ecr_t *e = in_receipt(handle);
     if (!e)
         return 0;
-    if (!e->receipt_open) {
-        report_error(3, "No receipt open");
-        return 0;
-    }
     print_line("SUBTOTAL  %s%lld.%02d", AMOUNT(e->total));
     return 1;
 }
@@ -245,13 +248,9 @@ int _Payment(unsigned handle, int pay_id, double value)
 {
     char when[32];
     time_t now = time(NULL);
-    ecr_t *e = connected(handle);
+    ecr_t *e = in_receipt(handle);
     if (!e)
         return 0;
-    if (!e->receipt_open) {
-        report_error(3, "No receipt open");
-        return 0;
-    }
     e->paid += cents(value);
     print_line("PLATA %d  %s%lld.%02d", pay_id, AMOUNT(cents(value)));
     if (e->paid < e->total)

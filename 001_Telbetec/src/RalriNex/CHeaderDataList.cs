@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 
 namespace Telbetec.RalriNex
@@ -177,21 +178,15 @@ namespace Telbetec.RalriNex
                 return eGRetVal.InternalErrorTableInfo;
             m_TableInfo.DisableTransformHead = m_DisableTransformation;
 
-            int l_Count = 0, l_ReadOnly = 0;
-            bool l_Found = m_TableInfo.GetFirstTableValueCfg(null, out string l_Name, out string l_Cfg, out eDataTypes l_Type);
-            while (l_Found)
+            if (GetHeaderFromTableInfo(null, m_TableInfo, out string l_Header) != eGRetVal.AllOk)
+                return eGRetVal.AllOk;
+            foreach (string l_Name in l_Header.Split(c_EcrSeparator))
             {
-                if (!string.IsNullOrEmpty(l_Name) && l_Name == l_Name.ToLower())
-                {
-                    l_Count++;
-                    if (l_Cfg.StartsWith("RO"))
-                        l_ReadOnly++;
-                }
-                l_Found = m_TableInfo.GetNextTableValueCfg(null, out l_Name, out l_Cfg, out l_Type);
+                m_TableInfo.GetTableValueCfg(l_Name, out string l_Cfg, out eDataTypes l_Type);
+                if (!l_Cfg.StartsWith("RO"))
+                    return eGRetVal.AllOk;
             }
-            if (l_Count > 0 && l_ReadOnly == l_Count)
-                return eGRetVal.TableIsReadOnly;
-            return eGRetVal.AllOk;
+            return eGRetVal.TableIsReadOnly;
         }
 
         public void CloseData()
@@ -259,26 +254,12 @@ namespace Telbetec.RalriNex
         /// </summary>
         public string GetEcrHeader()
         {
-            StringBuilder l_Header = new StringBuilder(200);
-            foreach (CDataHeadItem l_Item in m_Items)
-            {
-                if (l_Header.Length > 0)
-                    l_Header.Append(c_EcrSeparator);
-                l_Header.Append(l_Item.EcrHeader);
-            }
-            return l_Header.ToString();
+            return string.Join(c_EcrSeparator.ToString(), m_Items.Select(i => i.EcrHeader));
         }
 
         public string GetHeaderForUser()
         {
-            StringBuilder l_Header = new StringBuilder(200);
-            foreach (CDataHeadItem l_Item in m_Items)
-            {
-                if (l_Header.Length > 0)
-                    l_Header.Append(m_ItemSeparator);
-                l_Header.Append(l_Item.UserHeader);
-            }
-            return l_Header.ToString();
+            return string.Join(m_ItemSeparator.ToString(), m_Items.Select(i => i.UserHeader));
         }
 
         /// <summary>
@@ -348,14 +329,7 @@ namespace Telbetec.RalriNex
         /// </summary>
         public string GetDataForUser(string f_RecordIndex)
         {
-            StringBuilder l_Data = new StringBuilder(200);
-            for (int i = 0; i < m_Items.Count; i++)
-            {
-                if (i > 0)
-                    l_Data.Append(m_ItemSeparator);
-                m_Items[i].GetDataForUser(l_Data);
-            }
-            return l_Data.ToString();
+            return string.Join(m_ItemSeparator.ToString(), m_Items.Select(i => i.GetDataForUser()));
         }
 
         /// <summary>
@@ -435,14 +409,7 @@ namespace Telbetec.RalriNex
         /// </summary>
         public string GetDataForEcr(int f_Count)
         {
-            StringBuilder l_Data = new StringBuilder(200);
-            for (int i = 0; i < f_Count && i < m_Items.Count; i++)
-            {
-                if (i > 0)
-                    l_Data.Append(c_EcrSeparator);
-                l_Data.Append(m_Items[i].GetDataForEcr());
-            }
-            return l_Data.ToString();
+            return string.Join(c_EcrSeparator.ToString(), m_Items.Take(f_Count).Select(i => i.GetDataForEcr()));
         }
 
         /// <summary>
