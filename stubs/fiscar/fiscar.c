@@ -26,7 +26,7 @@ typedef void (*cb_error_t)(int err_id, const char *msg);
 
 typedef struct {
     unsigned handle;
-    int type, enabled, connected, clerk, logged_in;
+    int type, enabled, connected, clerk;
     char host[64], fiscal_code[32];
     int receipt_open, receipt_no, z_no;
     long long total, paid, day_total, day_receipts;   /* hundredths */
@@ -171,23 +171,9 @@ int _Connection(unsigned handle)
     return 1;
 }
 
-int _Login(unsigned handle, int clerk_id, const char *password)
-{
-    ecr_t *e = connected(handle);
-    if (!e)
-        return 0;
-    e->logged_in = clerk_id;
-    return 1;
-}
+int _Login(unsigned handle, int clerk_id, const char *password) { return connected(handle) != NULL; }
 
-int _Logout(unsigned handle)
-{
-    ecr_t *e = connected(handle);
-    if (!e)
-        return 0;
-    e->logged_in = 0;
-    return 1;
-}
+int _Logout(unsigned handle) { return connected(handle) != NULL; }
 
 static int sale(unsigned handle, const char *label, int sign, double qty, const char *name, double unit_price, int dep)
 {

@@ -76,7 +76,6 @@ namespace Telbetec.RalriNex
             }
             catch (Exception cX)
             {
-                m_LinkState |= eLinkCommStates.ConnectionLost;
                 return LinkError(eGRetVal.ConnectionLost, cX.Message);
             }
             if (m_PacketLog != null)
@@ -122,7 +121,6 @@ namespace Telbetec.RalriNex
             }
             catch (Exception cX)
             {
-                m_LinkState |= eLinkCommStates.ConnectionLost;
                 return LinkError(eGRetVal.ConnectionLost, cX.Message);
             }
             f_Data = l_Packet.ToArray();

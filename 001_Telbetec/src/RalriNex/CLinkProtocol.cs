@@ -10,7 +10,6 @@ namespace Telbetec.RalriNex
     {
         protected eLinkCommStates m_LinkState = eLinkCommStates.Disconnected;
         protected ITextAppPacketLog m_PacketLog;
-        protected ITextBinConvert m_DataConvertor;
 
         /// <summary>
         /// What the last failed operation reported, or null.
@@ -74,8 +73,6 @@ namespace Telbetec.RalriNex
             {
                 case "link_log":
                     m_PacketLog = CGeneralLog.GenerateLogClass(f_Value, out eGRetVal l_RetVal);
-                    if (m_PacketLog != null)
-                        m_PacketLog.SetDataConvertor(m_DataConvertor);
                     return l_RetVal;
                 default:
                     return eGRetVal.UnknownVariable;
@@ -87,7 +84,6 @@ namespace Telbetec.RalriNex
         /// </summary>
         public void SetDataConvertor(ITextBinConvert f_DataConvertor)
         {
-            m_DataConvertor = f_DataConvertor;
             if (m_PacketLog != null)
                 m_PacketLog.SetDataConvertor(f_DataConvertor);
         }
