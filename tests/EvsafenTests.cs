@@ -149,6 +149,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadJournal_StoresTheRawLinesByDayAndClosing()
+        {
+            Assert.Equal(0, Run("EJ", "/r", "/store_raw:jrn_<d>_<n>.txt", "/file:ej.csv"));
+            Assert.Equal(new[] { "0001 Chlieb 1.20", "0001 SPOLU 1.20" }, ReadLines("jrn_20261213_0041.txt"));
+            Assert.Equal(new[] { "0002 Mlieko 0.89" }, ReadLines("jrn_20261214_0042.txt"));
+            Assert.Equal(new[] { "RECORD_ID\tLINE", "1\t0001 Chlieb 1.20", "2\t0001 SPOLU 1.20", "3\t0002 Mlieko 0.89" },
+                ReadLines("ej.csv"));
+        }
+
+        [Fact]
         public void Report_SendsTheDefinedReport()
         {
             Assert.Equal(0, Run("FIN", "/xm"));
