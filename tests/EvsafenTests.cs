@@ -65,7 +65,11 @@ namespace Tests
 
         string RegisterLog
         {
-            get { lock (registerLog) return registerLog.ToString(); }
+            get
+            {
+                Thread.Sleep(100); // the stand-in's last lines reach the log a moment after its reply
+                lock (registerLog) return registerLog.ToString();
+            }
         }
 
         string[] ReadLines(string file)
@@ -156,6 +160,17 @@ namespace Tests
             Assert.Equal(new[] { "0002 Mlieko 0.89" }, ReadLines("jrn_20261214_0042.txt"));
             Assert.Equal(new[] { "RECORD_ID\tLINE", "1\t0001 Chlieb 1.20", "2\t0001 SPOLU 1.20", "3\t0002 Mlieko 0.89" },
                 ReadLines("ej.csv"));
+
+            // a line whose day is not a number is a bad reply
+            var link = new CE50USBLinkProtocol();
+            link.SetConfigValue("port", "COM1");
+            link.Connect();
+            link.SendApplicationReqestPacket(0, Encoding.ASCII.GetBytes("SETREC\tREQ\tEJ\t4\t2026121X_0043:0003 Rozok 0.35\n"));
+            int type = 0;
+            link.GetApplicationPacketData(ref type, out int count, out byte[] data, 2000);
+            link.Disconnect();
+            Assert.Equal(3, Run("EJ", "/r", "/file:ej.csv"));
+            Assert.Contains("2026121X_0043", output);
         }
 
         [Fact]
@@ -163,16 +178,19 @@ namespace Tests
         {
             Assert.Equal(0, Run("FIN", "/xm"));
             Assert.Contains("MAKEREPORT X MONTH", RegisterLog);
+            Assert.Equal(3, Run("FIN", "/z"));
+            Assert.Contains("Invalid Input Missing Data", output);
         }
 
         [Fact]
         public void Receipt_SellsAndStoresTheFiscalInfo()
         {
-            WriteFile("sale.txt", "SALE\tChlieb\t2\t1.20\nSALE\tMlieko\t1\t0.89\t2\nPAY\t5\n!fiscalinfo\n");
+            WriteFile("sale.txt", "SALE\tChlieb\t2\t1.20\nSALE\tMlieko\t1\t0.89\t2\nPAY\t5\n!fiscalinfo\n!fiscalinfo\n");
             File.Delete(Path.Combine(Dir, "info.csv"));
             Assert.Equal(0, Run("/receipt:REGISTRATION:SALE", "/file:sale.txt", "/rsp:info.csv"));
             Assert.Contains("receipt 1 closed, total 3.29", RegisterLog);
-            Assert.Equal(new[] { "receipt\ttotal\tgrandtotal", "1\t3.29\t3.29\t" }, ReadLines("info.csv"));
+            Assert.Equal(new[] { "receipt\ttotal\tgrandtotal", "1\t3.29\t3.29\t", "receipt\ttotal\tgrandtotal", "1\t3.29\t3.29\t" },
+                ReadLines("info.csv"));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace Tests
         {
             Invoke("StopServer"); // no "close the server?" question
             form.Dispose();
-            foreach (string dir in new[] { "temp", "BonuriTemp" })
+            foreach (string dir in new[] { "temp", "BonuriTemp", "Bonuri" })
                 Directory.Delete(Path.Combine(Application.StartupPath, dir), true);
         }
 
@@ -79,6 +79,15 @@ namespace Tests
             Get<Button>("btnConnect").PerformClick();
             Get<Button>("button_RaportX").PerformClick();
             Assert.Contains("RAPORT X", File.ReadAllText(receiptFile));
+        }
+
+        [Fact]
+        public void CommandFiles_AreQueuedFromTheBonuriFolder()
+        {
+            Get<System.Windows.Forms.Timer>("timer_ListareBonuri").Enabled = false; // queue only: the licence is not valid here
+            File.WriteAllText(Path.Combine(Application.StartupPath, "Bonuri", "a.inp"), "S;Paine alba;1000;350;1\r\nP;1;350\r\n");
+            File.WriteAllText(Path.Combine(Application.StartupPath, "Bonuri", "b.inp"), "S;Lapte;1000;450;1\r\nP;1;450\r\n");
+            Assert.True(Pump(() => Directory.GetFiles(Path.Combine(Application.StartupPath, "BonuriTemp")).Length == 2));
         }
 
         [Fact]

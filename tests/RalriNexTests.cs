@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Telbetec.RalriNex;
 using Xunit;
 
@@ -99,6 +100,65 @@ namespace Tests
 
             Assert.Equal(eGRetVal.InvalidInputDataMismatch, list.TestError(new[] { "$qty>1" }, null));
             Assert.Equal(eGRetVal.AllOk, list.TestError(new[] { "$qty>5" }, null));
+        }
+
+        [Fact]
+        public void HeaderItems_FollowTheirConfiguration()
+        {
+            var index = new CIndexDataHeadItem(null, numbers, "Min=1,Max=20");
+            Assert.Equal(eGRetVal.AllOk, index.SetDataFromUser("3"));
+            Assert.Equal(eGRetVal.AllOk, index.ChangeConfigValues("Max=5", null));
+            Assert.Equal(eGRetVal.DataValueOutOfRange, index.SetDataFromUser("7"));
+
+            var date = new CDateDataHeadItem(null, "Len=6,Sep=.");
+            date.SetDataFromEcr("15.03.24");
+            Assert.Equal("15032024", date.GetDataForUser());
+            Assert.Equal("15.03.24", date.GetDataForEcr());
+
+            var time = new CTimeDataHeadItem(null, "Len=4");
+            Assert.Equal(eGRetVal.InvalidInputDataValue, time.SetDataFromUser("2561"));
+            Assert.Null(time.GetDataForEcr());
+
+            var stock = new CStockOperation(numbers, null, "AllowNeg=0");
+            Assert.Equal(eGRetVal.AllOk, stock.SetDataFromUser("5+"));
+            Assert.Equal(eGRetVal.DataValueOutOfRange, stock.SetDataFromUser("-5"));
+        }
+
+        [Fact]
+        public void Converters_GiveTheDocumentedResults()
+        {
+            Assert.Equal(eGRetVal.IntValueOutOfRange, numbers.StrToID("25", out int id, 1, 20, 0, true));
+            Assert.Equal(20, id);
+            Assert.Equal(eGRetVal.InvalidInputDataType, numbers.UserStrToNum("abc", out decimal number, 0, 10, 5));
+            Assert.Equal(5, number);
+            Assert.False(CTextConvert.Substitue("Mlieko", new[] { "a=b" }, true, 3, out string text));
+            Assert.Equal("Mli", text);
+
+            var log = new CConsoleLog(true);
+            log.SetDataConvertor(new CTextBinConvertE50("Windows-1250"));
+            TextWriter console = Console.Out;
+            var captured = new StringWriter();
+            Console.SetOut(captured);
+            try
+            {
+                log.ReadedLinkPacket(new byte[] { 13, 10 }, 2);
+                log.SentLinkPacket(new byte[] { 13, 10 }, 0, 2);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.EndsWith("--> (sent)" + Environment.NewLine, captured.ToString());
+        }
+
+        [Fact]
+        public void Library_AnswersWithCodesInsteadOfExceptions()
+        {
+            Assert.Equal(eGRetVal.ErrorOpeningFile, new CCashRegCapabilities().OpenCashRegisterDefinition("E50TE_1", null));
+            var lib = new CCommLib();
+            lib.Initialize("SK");
+            Assert.Equal(eGRetVal.AllOk, lib.SetActiveCashRegister((eCashRegisterUID)330));
+            Assert.False(lib.SupportReport("X", null, null, null));
         }
 
     }

@@ -56,7 +56,7 @@ namespace PartnerServer
         private string fisierBonuri = System.IO.Path.Combine(Application.StartupPath, "cashfile.inp");
         private string fisierNumarBon = System.IO.Path.Combine(Application.StartupPath, "Bonuri", "bonok.txt");
         private string lastFile = "";
-        private DateTime _lastWrite = DateTime.Now.AddMinutes(-1);
+        private Dictionary<string, DateTime> _lastWrite = new Dictionary<string, DateTime>();
 
         private CallBackonprogress cbprogress;
         private CallBackonfmdb cbonfmdb;
@@ -290,9 +290,8 @@ namespace PartnerServer
         {
             // The whole log is rewritten on every message, and the text box grows for as long as
             // the process runs.
-            log = txtLog.Text.ToString() + "\r\n" + log;
-            txtLog.Text = log;
-            // This warning is shown only when that exact text appears in the log.
+            txtLog.Text = txtLog.Text.ToString() + "\r\n" + log;
+            // This warning is shown only when the new message holds that exact text.
             if (log.Contains("txtLogDepasire 24 H"))
                 MessageBox.Show("Eroare 40, Efectuati Raportul Z!");
         }
@@ -320,12 +319,12 @@ namespace PartnerServer
             if (max == 0)
                 return;
 
-            Label1.Text = Position.ToString() + "/" + max.ToString();
+            BeginInvoke(new MethodInvoker(() => Label1.Text = Position.ToString() + "/" + max.ToString()));
         }
 
         private void fiscar_Onfmdb()
         {
-            Label1.Text = "check ecr...";
+            BeginInvoke(new MethodInvoker(() => Label1.Text = "check ecr..."));
         }
 
         private void fiscar_Ononline(string barcode)
@@ -501,8 +500,8 @@ namespace PartnerServer
                 // before StartServer, because the watcher and timer lead to driver calls.
                 _Create(cbdevice, cberror, cbonline, cbview, cbonfmdb, cbprogress, fReceiptfile, fSaledbfile, fClerkdbfile, fDiscountdbfile, fTaxdbfile, fDepartmentdbfile, fPLUdbfile, fFileIdxdbfile, 15001);
 
-                // StartServer arms the watcher and timer only if the Bonuri folder already exists.
-                // The constructor creates only the temp folders.
+                // StartServer creates the Bonuri folder when it is missing, then arms the watcher
+                // and timer.
                 StartServer();
 
             
@@ -822,10 +821,13 @@ namespace PartnerServer
         {
             try
             {
-                TimeSpan ts = DateTime.Now - _lastWrite;
+                DateTime lastWrite;
+                if (!_lastWrite.TryGetValue(fisierSursa, out lastWrite))
+                    lastWrite = DateTime.Now.AddMinutes(-1);
+                TimeSpan ts = DateTime.Now - lastWrite;
                 // Change and create events for one write often arrive several times within a few
-                // milliseconds. Events within 300 ms of the last accepted copy are ignored, so one
-                // command file is queued only once.
+                // milliseconds. Events for the same file within 300 ms of its accepted copy are
+                // ignored, so one command file is queued only once.
                 if (ts.TotalMilliseconds > 300)
                 {
                     String directorTempBonuri = directorTempBopnuri;
@@ -839,7 +841,7 @@ namespace PartnerServer
                     // single clash.
                     String fisierDestinatie = System.IO.Path.Combine(directorTempBonuri, DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + DateTime.Now.Millisecond.ToString());
 
-                    AddOk = System.IO.File.Exists(fisierDestinatie);
+                    AddOk = System.IO.File.Exists(fisierDestinatie + ".inp");
                     if (AddOk)
                         fisierDestinatie = System.IO.Path.Combine(directorTempBonuri, "1" + System.IO.Path.GetFileName(fisierDestinatie));
 
@@ -851,7 +853,7 @@ namespace PartnerServer
 
                     // The debounce timestamp is updated only after a successful copy. A failed
                     // copy leaves the 300 ms window open for the next event.
-                    _lastWrite = DateTime.Now;
+                    _lastWrite[fisierSursa] = DateTime.Now;
                 }
             }
             catch (Exception ex)
@@ -892,11 +894,13 @@ namespace PartnerServer
 
             // With a device listed, a reconnect is tried only when the log is empty or its last
             // line reports "Lost Connection". This avoids reconnecting before every file.
-            if (listViewCM.Items.Count > 0)
+            // The worker runs on a pool thread, so the form's controls are read and Connect is
+            // run on the form's thread.
+            if ((int)Invoke(new Func<int>(() => listViewCM.Items.Count)) > 0)
             {
                 bool inchide = false;
 
-                string[] logLines = txtLog.Lines;
+                string[] logLines = (string[])Invoke(new Func<string[]>(() => txtLog.Lines));
 
                 if (logLines.Length == 0)
                     inchide = true;
@@ -908,11 +912,11 @@ namespace PartnerServer
                 }
 
                 if (inchide)
-                    Connect();
+                    Invoke(new MethodInvoker(Connect));
             }
             else
             {
-                Connect();
+                Invoke(new MethodInvoker(Connect));
                 AddOk = false;
                 if (nrAfisMesaj == 0)
                 {
@@ -930,7 +934,7 @@ namespace PartnerServer
             {
                 // The register serial is reduced to its digits before it is compared with the
                 // decoded activation code.
-                serieFiscala = GetSerieFisc(FCurItem.SubItems[3].Text);
+                serieFiscala = GetSerieFisc((string)Invoke(new Func<string>(() => FCurItem.SubItems[3].Text)));
                 // The previous receipt and status files are removed before printing. The status
                 // written later then reflects only this file's receipt, and a missing receipt file
                 // means no status is written.
@@ -1407,7 +1411,7 @@ namespace PartnerServer
                         }
                     }
                 }
-                catch (Exception e) { }
+                catch (Exception e) { LogError(currentParam, "Comanda in format incorect - " + e.Message); }
                 finally
                 {
                     // Waits three seconds before reading the receipt file, so the driver has time
@@ -1513,6 +1517,8 @@ namespace PartnerServer
 
             // Files are watched only in the Bonuri folder. Only *.inp writes are picked up, as set
             // by the watcher's filter.
+            if (directorBonuri != "" && !System.IO.Directory.Exists(directorBonuri))
+                System.IO.Directory.CreateDirectory(directorBonuri);
             if (directorBonuri != "" && System.IO.Directory.Exists(directorBonuri))
             {
                 fileSystemWatcher.Path = directorBonuri;

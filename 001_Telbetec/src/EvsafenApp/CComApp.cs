@@ -1107,6 +1107,9 @@ namespace Telbetec.EvsafenApp
                 if (m_DataDestination.OpenTable(this.m_TableName) == false)
                 {
                     EndFunction(false);
+                    StartFunction(eTextsCodes.Disconnect, null, true);
+                    EndFunction(m_ECR.Disconnect(), null);
+                    CloseDataFile();
                     return false;
                 }
                 EndFunction(true);
@@ -1115,13 +1118,16 @@ namespace Telbetec.EvsafenApp
                 {
                     f_RetVal = eGRetVal.AllOk;
                     EndFunction(false);
+                    StartFunction(eTextsCodes.Disconnect, null, true);
+                    EndFunction(m_ECR.Disconnect(), null);
+                    CloseDataFile();
                     return false;
                 }
                 EndFunction(true);
             }
             catch (Exception Exc)
             {
-                this.m_DisplayInfo.DisplayError(TrimMsg(Exc.Message), false);
+                if (this.m_DisplayInfo != null) { this.m_DisplayInfo.DisplayError(TrimMsg(Exc.Message), false); }
                 f_RetVal = eGRetVal.AllOk;
                 return false;
             }
@@ -1316,6 +1322,7 @@ namespace Telbetec.EvsafenApp
                     if (!IsError(f_RetVal))
                     { f_RetVal = f_RetTmp; }
                 }
+                CloseDataFile();
             }
             return !IsError(f_RetVal);
         }
@@ -1351,6 +1358,7 @@ namespace Telbetec.EvsafenApp
                     if (!IsError(f_RetVal))
                     { f_RetVal = f_RetTmp; }
                 }
+                CloseDataFile();
             }
             return !IsError(f_RetVal);
         }
@@ -1364,10 +1372,10 @@ namespace Telbetec.EvsafenApp
             f_RetVal = eGRetVal.AllOk;
             try
             {
-                if (this.m_DisplayInfo != null)
+                if (this.m_DisplayInfo != null && this.m_ReportPeriod != null)
                 {
-                    // Both the type and the period must be set when a display is present. A Z
-                    // switch given without a period throws here.
+                    // Without a period the operation is not shown; the library then refuses the
+                    // report.
                     string strOperation = this.m_ReportType.Substring(0, 1) + this.m_ReportPeriod.Substring(0, 1);
                     m_DisplayInfo.InfoText(eInfoText.Operation, strOperation);
                 }
@@ -1496,6 +1504,9 @@ namespace Telbetec.EvsafenApp
                 if (m_DataSource.OpenTable(this.m_TableName) == false)
                 {
                     EndFunction(false);
+                    StartFunction(eTextsCodes.Disconnect, null, true);
+                    EndFunction(m_ECR.Disconnect(), null);
+                    CloseDataFile();
                     f_RetVal = eGRetVal.AllOk;
                     return false;
                 }
@@ -1503,6 +1514,9 @@ namespace Telbetec.EvsafenApp
                 {
 
                     EndFunction(iOutputRecordCount);
+                    StartFunction(eTextsCodes.Disconnect, null, true);
+                    EndFunction(m_ECR.Disconnect(), null);
+                    CloseDataFile();
                     f_RetVal = eGRetVal.AllOk;
                     return false;
                 }
@@ -1532,7 +1546,7 @@ namespace Telbetec.EvsafenApp
             }
             catch (Exception Exc)
             {
-                this.m_DisplayInfo.DisplayError(TrimMsg(Exc.Message), false);
+                if (this.m_DisplayInfo != null) { this.m_DisplayInfo.DisplayError(TrimMsg(Exc.Message), false); }
                 StartFunction(eTextsCodes.Disconnect, null, true);
                 EndFunction(m_ECR.Disconnect(), null);
                 f_RetVal = eGRetVal.AllOk;
@@ -1670,6 +1684,7 @@ namespace Telbetec.EvsafenApp
                 if (this.m_DataSource.GetDataCount(out iOutputRecordCount) == false)
                 {
                     EndFunction(iOutputRecordCount);
+                    CloseDataFile();
                     f_RetVal = eGRetVal.AllOk;
                     return false;
                 }
@@ -1679,13 +1694,14 @@ namespace Telbetec.EvsafenApp
                 if (f_RetVal != eGRetVal.AllOk)
                 {
                     //------------- Closing connection. Exiting application
+                    CloseDataFile();
                     return this.EndFunctionErrorLog(f_RetVal);
                 }
                 EndFunction(f_RetVal, null);
             }
             catch (Exception Exc)
             {
-                this.m_DisplayInfo.DisplayError(TrimMsg(Exc.Message), false);
+                if (this.m_DisplayInfo != null) { this.m_DisplayInfo.DisplayError(TrimMsg(Exc.Message), false); }
                 StartFunction(eTextsCodes.Disconnect, null, true);
                 EndFunction(m_ECR.Disconnect(), null);
                 f_RetVal = eGRetVal.AllOk;
@@ -1771,8 +1787,10 @@ namespace Telbetec.EvsafenApp
                     // zadal aj plantne hodnoty
                     // pozaduje flush
                     StartFunction(eTextsCodes.GetReceiptInfo, strData, false);
-                    f_RetVal = this.m_ECR.FlushRecords();
-                    EndFunction(f_RetVal, m_DataLog);
+                    f_RetVal2 = this.m_ECR.FlushRecords();
+                    EndFunction(f_RetVal2, m_DataLog);
+                    if (!IsError(f_RetVal))
+                    { f_RetVal = f_RetVal2; }
                 }
                 if (GetLastError() == eAppErrors.DataFileDataError)
                 {
@@ -1836,7 +1854,11 @@ namespace Telbetec.EvsafenApp
                 //------------- Get value for header item
                 f_RetVal2 = this.m_ECR.GetDeviceInfo(f_Command + "\\" + strItemName, out strItemValue);
                 if (f_RetVal2 == eGRetVal.UnknownVariable)
-                { iUnknownItemCount++; }
+                {
+                    iUnknownItemCount++;
+                    if (f_RetVal == eGRetVal.AllOk)
+                    { f_RetVal = f_RetVal2; }
+                }
                 else if (f_RetVal2 != eGRetVal.AllOk)
                 {
                     // The first item warning replaces a clean or unknown overall result. An error

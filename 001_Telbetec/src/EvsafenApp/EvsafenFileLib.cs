@@ -457,6 +457,7 @@ namespace Telbetec.EvsafenApp
                 if (csv_Line.Length == 0)
                 {
                     SetLastError(eFileReadError.EmptyLine, m_LinesCount);
+                    f_DataFile.Close();
                     return false;
                 }
                 if (m_bTestAddInputIndexes)
@@ -467,6 +468,7 @@ namespace Telbetec.EvsafenApp
                     if (CsvSepPos < 1)
                     {
                         SetLastError(eFileReadError.IncorrectData, m_LinesCount);
+                        f_DataFile.Close();
                         return false;
                     }
                     if (m_ItemsIdList == null)
@@ -540,6 +542,7 @@ namespace Telbetec.EvsafenApp
         public virtual bool OpenTable(string f_TableName)
         {
             m_TableName = f_TableName;
+            m_CurrentLine = 0;
             return true;
         }
 
@@ -609,6 +612,7 @@ namespace Telbetec.EvsafenApp
                 {
                     // A file with no lines at all is accepted. The header stays null, so the next
                     // GetHeader or GetDataCount call reads the file again.
+                    dFile.Close();
                     return true;
                 }
 
@@ -617,6 +621,7 @@ namespace Telbetec.EvsafenApp
                     if (Mode == eFileMode.Read)
                     {
                         SetLastError(eAppErrors.IncorrectHeader);
+                        dFile.Close();
                         return false;
                     }
                     else

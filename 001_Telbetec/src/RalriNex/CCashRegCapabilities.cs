@@ -67,8 +67,8 @@ namespace Telbetec.RalriNex
         //--------------------------------------------------
         public eGRetVal OpenCashRegisterDefinition(String f_DefinitionFileName, IDeviceInfo f_DeviceInfo)
         {
-            // f_DeviceInfo is dereferenced here, before the null test below can be reached.
-            String FileName = f_DeviceInfo.FamilyType + "\\" + f_DefinitionFileName;
+            // Without device info the definition is opened by its name alone and not version-fixed.
+            String FileName = f_DeviceInfo == null ? f_DefinitionFileName : f_DeviceInfo.FamilyType + "\\" + f_DefinitionFileName;
             eGRetVal iReturn = OpenDefinitionFile(FileName);
             if (iReturn != eGRetVal.AllOk || f_DeviceInfo == null)
                 return iReturn;
@@ -224,7 +224,7 @@ namespace Telbetec.RalriNex
             {
                 // The enumerator works on a copy of the lines, so a later reload does not change
                 // an enumeration that is already running.
-                int n = rootClass.m_CapabilitiesList.Length;
+                int n = rootClass.m_CapabilitiesList == null ? 0 : rootClass.m_CapabilitiesList.Length;
                 data = new String[n];
                 for (int i = 0; i < n; i++)
                     data[i] = rootClass.m_CapabilitiesList[i];

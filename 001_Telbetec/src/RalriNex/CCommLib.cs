@@ -409,7 +409,7 @@ namespace Telbetec.RalriNex
 
             // The country code is upper-cased so that, for example, "de" and "DE" load the same
             // protocol list and cash register settings.
-            f_CntrCode = f_CntrCode.ToUpper();
+            f_CntrCode = f_CntrCode.ToUpperInvariant();
             if (l_Result == eGRetVal.AllOk)
             {
                 // The protocol list and the cash register receive the same upper-cased country,
@@ -482,8 +482,9 @@ namespace Telbetec.RalriNex
             }
 
             // The protocol field is written through the out parameter, so on failure it may be
-            // replaced, and an earlier protocol is not closed or disposed before it is
-            // overwritten.
+            // replaced; an earlier protocol is disposed (disconnected) first.
+            if (m_AppProtocol != null)
+                m_AppProtocol.Dispose();
             eGRetVal l_Return = m_CashRegister.GenerateAppProtocol(l_AppProtocolID,
                                                                    l_Name,
                                                                    out m_AppProtocol);
@@ -1126,7 +1127,7 @@ namespace Telbetec.RalriNex
             // Uses the same case rules as MakeReport, so a report that passes this check is sent
             // in the same form.
             return LeaveFunction(m_AppProtocol.SupportReport(f_ReportName.ToUpper(), 
-                                                   f_Mode.ToLower(),
+                                                   f_Mode?.ToLower(),
                                                    f_RangeMin,
                                                    f_RangeMax),
                                                    eGRetVal.AllOk);

@@ -500,8 +500,8 @@ namespace Telbetec.RalriNex
         }
 
         /// <summary>
-        /// New limits replace the old ones only where the new configuration gives them, but they
-        /// are used only to check the current value and are never stored.
+        /// New limits replace the old ones only where the new configuration gives them. They are
+        /// stored only if the current value still passes them.
         /// </summary>
         public override eGRetVal ChangeConfigValues(string f_NewConfigValues, IGetValueByType f_RefValues)
         {
@@ -535,6 +535,9 @@ namespace Telbetec.RalriNex
             {
                 return SetErrorTextInvalidData(Error, CurrentValue);
             }
+            m_MaxID = MaxID;
+            m_MinID = MinID;
+            m_DefIdVal = DefIdVal;
             m_AdvancedErrorMessage = null;
             return Error;
         }

@@ -347,10 +347,10 @@ namespace Telbetec.RalriNex
             l_RetVal = CTableInfo.SplitDataCfg(f_CfgString, "Max", out m_MaxID, f_RefValues);
             if (l_RetVal != eGRetVal.AllOk)
             {
-                // Without "Max", the upper bound is m_MinID plus the list length. With Min 0 and
-                // three entries this gives 3, one past the last index.
+                // Without "Max", the upper bound is the last entry counted from m_MinID. With Min 0
+                // and three entries this gives 2.
                 if (m_ValuesList != null)
-                    m_MaxID = m_MinID + m_ValuesList.Length;
+                    m_MaxID = m_MinID + m_ValuesList.Length - 1;
                 else
                     m_MaxID = 0;
             }
@@ -446,11 +446,11 @@ namespace Telbetec.RalriNex
                 m_InternalLength = 8; // 8
 
             m_EcrDateSeparator = (char)0;
-            // The "Sep" value is only taken when the lookup does not return AllOk. The incoming
+            // A one-character "Sep" value is the register's date separator. The incoming
             // f_StringSeparator parameter is reused as the out variable, and m_StringSeparator has
             // already been copied from it above.
             l_RetVal = CTableInfo.SplitDataCfg(f_CfgString, "Sep", out f_StringSeparator);
-            if (l_RetVal != eGRetVal.AllOk)
+            if (l_RetVal == eGRetVal.AllOk)
                 if (f_StringSeparator != null)
                     if (f_StringSeparator.Length == 1)
                         m_EcrDateSeparator = f_StringSeparator[0];
@@ -683,8 +683,10 @@ namespace Telbetec.RalriNex
         {
             string l_returnValue;
             // For length 6 the century digits are dropped, so "15032024" goes out as "150324".
-            // This assumes m_DataValue already has 8 characters; a null or shorter value would
-            // throw.
+            // This assumes m_DataValue already has 8 characters; a shorter value would throw. No
+            // value gives null.
+            if (m_DataValue == null)
+                return null;
             if (m_InternalLength == 6)
                 l_returnValue = m_DataValue.Substring(0, 4) + m_DataValue.Substring(6);
             else
@@ -717,10 +719,10 @@ namespace Telbetec.RalriNex
                 m_InternalLength = 6;
 
             m_EcrTimeSeparator = (char)0;
-            // The "Sep" value is only taken when the lookup does not return AllOk. The parameter
-            // is reused as the out variable after m_StringSeparator has been set from it.
+            // A one-character "Sep" value is the register's time separator. The parameter is
+            // reused as the out variable after m_StringSeparator has been set from it.
             l_RetVal = CTableInfo.SplitDataCfg(f_CfgString, "Sep", out f_StringSeparator);
-            if (l_RetVal != eGRetVal.AllOk)
+            if (l_RetVal == eGRetVal.AllOk)
                 if (f_StringSeparator != null)
                     if (f_StringSeparator.Length == 1)
                         m_EcrTimeSeparator = f_StringSeparator[0];
@@ -876,7 +878,9 @@ namespace Telbetec.RalriNex
         public override string GetDataForEcr()
         {
             // The time is adapted to the configured device length: HHMMSS is cut to HHMM, and HHMM
-            // is padded with "00" seconds.
+            // is padded with "00" seconds. No value gives null.
+            if (m_DataValue == null)
+                return null;
             if (m_InternalLength == 4 && m_DataValue.Length == 6)
                 return m_DataValue.Substring(0, 4);
             if (m_InternalLength == 6 && m_DataValue.Length == 4)

@@ -508,7 +508,13 @@ namespace Telbetec.RalriNex
 					break;
 				default:
 					if (result != eGRetVal.AllOk)
+					{
+						// The table is not left open.
+						m_CurrentDataTable = null;
+						m_TableInfo.Close();
+						LeaveEcrMode(eAppCommStates.OpenTable);
 						return result;
+					}
 					break;
 			}
 			m_TableInfo.GetTableProperty("SplitMode", out m_SplitMode);
@@ -660,6 +666,7 @@ namespace Telbetec.RalriNex
 			if (command != "RECONNECT")
 			{
 				result = SendReceivePacket(command, null, out string _, timeOut);
+				if (result == eGRetVal.AllOk) m_bChangedTable = false;
 				return LeaveFunction(CAppProtocol.eFunctionLevel.External, result);
 			}
 
@@ -1862,7 +1869,7 @@ namespace Telbetec.RalriNex
 						s[1] = f_SourceData.Substring(0, 8);
 						s[2] = f_SourceData.Substring(9, 4);
 						if (CIOConvNumTxt.TestBarcode(s[1], 8) != eGRetVal.AllOk) s = null;
-						if (CIOConvNumTxt.TestBarcode(s[2], 4) != eGRetVal.AllOk) s = null;
+						else if (CIOConvNumTxt.TestBarcode(s[2], 4) != eGRetVal.AllOk) s = null;
 					}
 					break;
 			}
@@ -2197,7 +2204,7 @@ namespace Telbetec.RalriNex
 					}
 				}
 
-				while (i < count)
+				while ((result == eGRetVal.AllOk) && (i < count))
 				{
 					++i;
 					sb.Length = len;
@@ -2757,8 +2764,9 @@ namespace Telbetec.RalriNex
 			EnterFunction(cFncLev, "GetFiscalInfoValue", f_Name);
 
 			// Fiscal info is cached per request and invalidated by every receipt operation; a
-			// later name is answered from the cache without a device round trip.
-			if ((m_FiscalInfoData != null) && !string.IsNullOrEmpty(f_Name))
+			// later name, but not the header request, is answered from the cache without a device
+			// round trip.
+			if ((m_FiscalInfoData != null) && !string.IsNullOrEmpty(f_Name) && (f_Name != "gethead"))
 			{	// Data received by the previous request.
 				f_Value = m_FiscalInfoData.GetHeaderCsvDataForUser(f_Name);
 				if (string.IsNullOrEmpty(f_Value))

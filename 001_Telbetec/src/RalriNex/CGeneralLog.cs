@@ -62,7 +62,7 @@ namespace Telbetec.RalriNex
 			// in a blank line.
 			if (m_RemoveLastLineEd && f_DataLength > 0)
 			{
-				while (f_Data[f_DataLength - 1] == 0x0A || f_Data[f_DataLength - 1] == 0x0D)
+				while (f_DataLength > 0 && (f_Data[f_DataLength - 1] == 0x0A || f_Data[f_DataLength - 1] == 0x0D))
 				{
 					f_DataLength--;
 				}
@@ -90,9 +90,9 @@ namespace Telbetec.RalriNex
 			this.SendToLog("--> (sent)");
 			m_LastOperation = CGeneralLog.eLastLogOperation.lloSent;
 			if (m_DataConvertor == null) return;
-			if (m_RemoveLastLineEd)
+			if (m_RemoveLastLineEd && f_DataLength > 0)
 			{
-				while (f_Data[f_DataLength - 1] == 0x0A || f_Data[f_DataLength - 1] == 0x0D)
+				while (f_DataLength > 0 && (f_Data[f_DataStart + f_DataLength - 1] == 0x0A || f_Data[f_DataStart + f_DataLength - 1] == 0x0D))
 				{
 					f_DataLength--;
 				}

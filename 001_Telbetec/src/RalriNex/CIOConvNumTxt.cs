@@ -421,12 +421,12 @@ namespace Telbetec.RalriNex
                 {
                     return eGRetVal.AllOk;
                 }
-                // At the Error level the output always becomes f_ErrorValue, even when f_SetMinMax
-                // chose a clamp. The clamp only survives at the Warning and None levels.
+                // The clamped or error value chosen above is kept at every error level. Only the
+                // return code depends on m_ID_Err.
                 switch (m_ID_Err)
                 {
                     case eConvErrLevel.Error:
-                        f_Number = f_ErrorValue;
+                        lRetVal = eGRetVal.IntValueOutOfRange;
                         break;
                     case eConvErrLevel.Warning:
                         lRetVal = eGRetVal.IntValueOutOfRangeWarning;
@@ -508,8 +508,8 @@ namespace Telbetec.RalriNex
                 {
                     return eGRetVal.AllOk;
                 }
-                // Unlike the int overload, the clamped or error value chosen above is kept at
-                // every error level. Only the return code depends on m_ID_Err.
+                // As in the int overload, the clamped or error value chosen above is kept at every
+                // error level. Only the return code depends on m_ID_Err.
                 switch (m_ID_Err)
                 {
                     case eConvErrLevel.Error:
@@ -871,8 +871,10 @@ namespace Telbetec.RalriNex
                 // sees '.' and digits.
                 f_StrNum = ConvertToInternalNumber(f_StrNum, m_UserInterfaceDecimalSeparator, m_UserInterfaceThousandSeparator);
                 lRetVal = IntStrToDecNum(f_StrNum, out f_Number);
-                // Parse errors are returned as they are, with f_Number already set to 0 by the
-                // parse, not to f_ErrorValue. When both limits are zero, no range test is done.
+                // Parse errors are returned as they are, with f_Number set to f_ErrorValue; empty
+                // input stays 0. When both limits are zero, no range test is done.
+                if (lRetVal != eGRetVal.AllOk && lRetVal != eGRetVal.InvalidInputZeroData)
+                    f_Number = f_ErrorValue;
                 if ((f_Min == 0 && f_Max == 0) || lRetVal != eGRetVal.AllOk)
                 {
                     return lRetVal;

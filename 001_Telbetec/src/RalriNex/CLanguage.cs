@@ -146,7 +146,8 @@ namespace Telbetec.RalriNex
     {
      if(LastWasUpperCase)
      {
-      Text.Insert(I,' ');
+      // Before a lowercase letter the last capital starts the word: "XMLReport" gives "XML Report".
+      Text.Insert(C>='a' && C<='z' ? I-1 : I,' ');
       I++;
       LastWasUpperCase=false;
      }

@@ -28,7 +28,7 @@ namespace Telbetec.RalriNex
             }
             // Upper-casing lets "de" and "DE" share one table and skips reloading when the country
             // is unchanged.
-            f_CntrCode = f_CntrCode.ToUpper();
+            f_CntrCode = f_CntrCode.ToUpperInvariant();
             if (f_CntrCode.Equals(m_CurrentCountry))
                 return eGRetVal.AllOk;
 

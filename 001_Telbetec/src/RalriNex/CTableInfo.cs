@@ -804,8 +804,10 @@ namespace Telbetec.RalriNex
                         }
                         break;
 
-                    // Lines that are not three-part "Name|Type|Cfg" lines, including nulls left by
-                    // the version fix, come back as UnknownVariable and are skipped.
+                    // Lines that are not three-part "Name|Type|Cfg" lines come back as
+                    // UnknownVariable, nulls left by the version fix as InvalidInputZeroData; both
+                    // are skipped.
+                    case eGRetVal.InvalidInputZeroData:
                     case eGRetVal.UnknownVariable:
                         // skipp empty lines
                         break;

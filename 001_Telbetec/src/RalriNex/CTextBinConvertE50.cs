@@ -99,12 +99,12 @@ namespace Telbetec.RalriNex
             {
                 f_Output = m_SystemEncoding.GetBytes(f_Input);
                 // Encoding replaces characters it cannot map with '?', and those are swapped for
-                // the invalid character. This compares byte i with character i, so it only lines
-                // up for single-byte encodings; with multi-byte output, indexing f_Input can
-                // throw, and the catch then returns UnknownError.
-                for (Int32 i = 0; i < f_Output.Length; i++)
-                    if ((f_Output[i] == '?') && (f_Input[i] != '?'))
-                        f_Output[i] = (Byte) m_InvalidCharacter;
+                // the invalid character. This compares byte i with character i, so it is done only
+                // for single-byte encodings.
+                if (m_SystemEncoding.IsSingleByte)
+                    for (Int32 i = 0; i < f_Output.Length; i++)
+                        if ((f_Output[i] == '?') && (f_Input[i] != '?'))
+                            f_Output[i] = (Byte) m_InvalidCharacter;
 
                 return eGRetVal.AllOk;
             }

@@ -202,7 +202,7 @@ namespace Telbetec.RalriNex
             } // if (f_SubstituteRules != null)
 
             // No rules, just return the text restricted by f_MaxLen if required.
-            if (!f_LeftToRight && f_MaxLen < f_InputText.Length)
+            if (f_MaxLen < f_InputText.Length)
             {
                 f_OutputText = f_InputText.Substring(0, f_MaxLen);
             }

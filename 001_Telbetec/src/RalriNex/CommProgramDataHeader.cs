@@ -397,6 +397,9 @@ namespace Telbetec.RalriNex
       if (retVal != eGRetVal.AllOk)
         return SetErrorTextInvalidData(retVal, f_UserValue);
 
+      if (!m_bAllowNegative && m_StockType == eStockType.SetNegative)
+        return SetErrorTextInvalidData(eGRetVal.DataValueOutOfRange, f_UserValue);
+
       retVal = base.SetDataFromUser(systemValue);
       if (retVal == eGRetVal.AllOk)
         return eGRetVal.AllOk;

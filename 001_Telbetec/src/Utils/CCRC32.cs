@@ -44,19 +44,22 @@ namespace Telbetec.Utils
             {
                 return;
             }
-            s_adwTable = new UInt32[256];
+            // The table is filled first and published after, so another thread never sees it half
+            // filled.
+            UInt32[] adwTable = new UInt32[256];
             // Uloží CRC pro všechny możná slova 
             for (UInt32 i = 0; i <= 255; i++)
             {
                 // Each entry is built as a normal CRC of the mirrored byte and then mirrored back,
                 // which gives the reflected table.
-                s_adwTable[i] = ReverseBits(i, 8) << 24;
+                adwTable[i] = ReverseBits(i, 8) << 24;
                 for (byte j = 0; j < 8; j++)
                 {
-                    s_adwTable[i] = (s_adwTable[i] << 1) ^ ((s_adwTable[i] & 0x80000000) != 0 ? wPolynomial : 0);
+                    adwTable[i] = (adwTable[i] << 1) ^ ((adwTable[i] & 0x80000000) != 0 ? wPolynomial : 0);
                 }
-                s_adwTable[i] = ReverseBits(s_adwTable[i], 32);
+                adwTable[i] = ReverseBits(adwTable[i], 32);
             }
+            s_adwTable = adwTable;
         }
 
         #endregion

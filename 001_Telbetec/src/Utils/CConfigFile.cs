@@ -80,8 +80,7 @@ namespace Telbetec.Utils
             RalriNex.eGRetVal Error = TestConfigFile();
             if (Error != RalriNex.eGRetVal.AllOk)
             {
-                s_FileStream = null;
-                s_BinaryFile = null;
+                CloseCfgFile();
                 return Error;
             }
 
@@ -262,6 +261,9 @@ namespace Telbetec.Utils
                 RalriNex.eGRetVal Error = OpenConfigFile();
                 if (Error != RalriNex.eGRetVal.AllOk)
                 {
+                    // A rejected file is closed, so the next call tests it again.
+                    if (s_FileStream != null)
+                        CloseCfgFile();
                     return Error;
                 }
             }

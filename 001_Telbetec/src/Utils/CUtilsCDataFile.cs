@@ -86,9 +86,9 @@ namespace Telbetec.Utils
                 f_InputString = f_InputString.Substring(0, f_InputString.Length - 1);
             }
 
-            // Empty input gives one empty line, and a leading newline gives an empty first line.
-            // Both survive the trimming above.
-            string[] lSplitArray = f_InputString.Split('\n');
+            // Empty entries are dropped, so empty input gives no line and a leading newline no
+            // empty first line.
+            string[] lSplitArray = f_InputString.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             return lSplitArray;
         }
 
