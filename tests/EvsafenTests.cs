@@ -84,6 +84,20 @@ namespace Tests
             return path;
         }
 
+        /// <summary>
+        /// Puts data into the stand-in's tables directly, as a register could hold it.
+        /// </summary>
+        static void SendToRegister(string request)
+        {
+            var link = new CE50USBLinkProtocol();
+            link.SetConfigValue("port", "COM1");
+            Assert.Equal(eGRetVal.AllOk, link.Connect());
+            link.SendApplicationReqestPacket(0, Encoding.ASCII.GetBytes(request + "\n"));
+            int type = 0;
+            link.GetApplicationPacketData(ref type, out int count, out byte[] data, 2000);
+            link.Disconnect();
+        }
+
         static string WriteLogo(string name)
         {
             // 1-bit BMP, 64 x 16: 62 header bytes (with the palette), rows of 8 bytes
@@ -162,13 +176,7 @@ namespace Tests
                 ReadLines("ej.csv"));
 
             // a line whose day is not a number is a bad reply
-            var link = new CE50USBLinkProtocol();
-            link.SetConfigValue("port", "COM1");
-            link.Connect();
-            link.SendApplicationReqestPacket(0, Encoding.ASCII.GetBytes("SETREC\tREQ\tEJ\t4\t2026121X_0043:0003 Rozok 0.35\n"));
-            int type = 0;
-            link.GetApplicationPacketData(ref type, out int count, out byte[] data, 2000);
-            link.Disconnect();
+            SendToRegister("SETREC\tREQ\tEJ\t4\t2026121X_0043:0003 Rozok 0.35");
             Assert.Equal(3, Run("EJ", "/r", "/file:ej.csv"));
             Assert.Contains("2026121X_0043", output);
         }
@@ -209,6 +217,11 @@ namespace Tests
             Assert.Equal(0, Run("UP_GRLOGO", "/s", "/file:logo.bmp"));
             Assert.Equal(0, Run("UP_GRLOGO", "/r", "/file:logo_back.bmp"));
             Assert.Equal(File.ReadAllBytes(sent), File.ReadAllBytes(Path.Combine(Dir, "logo_back.bmp")));
+
+            // a logo without its header is a bad reply
+            SendToRegister("SETHEAD\tREQ\tGRLOGO\t");
+            SendToRegister("SETREC\tREQ\tGRLOGO\t1\t00FF");
+            Assert.Equal(3, Run("UP_GRLOGO", "/r", "/file:logo_back.bmp"));
         }
 
         [Fact]
