@@ -1517,7 +1517,7 @@ namespace PartnerServer
 
             // Files are watched only in the Bonuri folder. Only *.inp writes are picked up, as set
             // by the watcher's filter.
-            if (directorBonuri != "" && !System.IO.Directory.Exists(directorBonuri))
+            if (directorBonuri != "")
                 System.IO.Directory.CreateDirectory(directorBonuri);
             if (directorBonuri != "" && System.IO.Directory.Exists(directorBonuri))
             {
