@@ -14,29 +14,29 @@ namespace PartnerServer
         public PartnerSrv()
         {
             InitializeComponent();
-            string sd;
+            string directorTemp;
 
             // The queue folder and the driver's temp folder are created up front, because the
             // timer lists the queue and the driver writes its files into temp.
-            bool AddOk = System.IO.Directory.Exists(directorTempBopnuri);
-            if (!AddOk)
-                System.IO.Directory.CreateDirectory(directorTempBopnuri);
+            bool exista = System.IO.Directory.Exists(directorTempBonuri);
+            if (!exista)
+                System.IO.Directory.CreateDirectory(directorTempBonuri);
 
-            sd = System.IO.Path.Combine(Application.StartupPath, "temp") + System.IO.Path.DirectorySeparatorChar;
-            AddOk = System.IO.Directory.Exists(sd);
-            if (!AddOk)
-                System.IO.Directory.CreateDirectory(sd);
+            directorTemp = System.IO.Path.Combine(Application.StartupPath, "temp") + System.IO.Path.DirectorySeparatorChar;
+            exista = System.IO.Directory.Exists(directorTemp);
+            if (!exista)
+                System.IO.Directory.CreateDirectory(directorTemp);
 
             // These files live under temp and are handed to the driver in _Create. The receipt
             // file is also read back to build the status file.
-            fReceiptfile = sd + "receipt.txt";
-            fSaledbfile = sd + "sale.txt";
-            fClerkdbfile = sd + "clerk.txt";
-            fDiscountdbfile = sd + "discount.txt";
-            fTaxdbfile = sd + "tax.txt";
-            fDepartmentdbfile = sd + "department.txt";
-            fPLUdbfile = sd + "plu.txt";
-            fFileIdxdbfile = sd + "fileIdx.txt";
+            fReceiptfile = directorTemp + "receipt.txt";
+            fSaledbfile = directorTemp + "sale.txt";
+            fClerkdbfile = directorTemp + "clerk.txt";
+            fDiscountdbfile = directorTemp + "discount.txt";
+            fTaxdbfile = directorTemp + "tax.txt";
+            fDepartmentdbfile = directorTemp + "department.txt";
+            fPLUdbfile = directorTemp + "plu.txt";
+            fFileIdxdbfile = directorTemp + "fileIdx.txt";
         }
 
 
@@ -52,7 +52,7 @@ namespace PartnerServer
         private string fPLUdbfile;
         private string fFileIdxdbfile;
         private string directorBonuri = System.IO.Path.Combine(Application.StartupPath, "Bonuri");
-        private string directorTempBopnuri = System.IO.Path.Combine(Application.StartupPath, "BonuriTemp");
+        private string directorTempBonuri = System.IO.Path.Combine(Application.StartupPath, "BonuriTemp");
         private string fisierBonuri = System.IO.Path.Combine(Application.StartupPath, "cashfile.inp");
         private string fisierNumarBon = System.IO.Path.Combine(Application.StartupPath, "Bonuri", "bonok.txt");
         private string lastFile = "";
@@ -227,7 +227,7 @@ namespace PartnerServer
         private ListViewItem FCurItem = null;
         RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
 
-        private void SetCcontrolEnabled(Boolean AEnabled)
+        private void SetControlEnabled(Boolean AEnabled)
         {
             foreach (Control control in tabPage_Operatiuni.Controls)
             {
@@ -246,14 +246,14 @@ namespace PartnerServer
             if (Conned)
             {
                 btnConnect.Tag = 1;
-                SetCcontrolEnabled(true);
+                SetControlEnabled(true);
                 label_StatusCm.Text = "Casă de marcat " + System.Environment.NewLine + "conectată - " + FCurItem.SubItems[2].Text;
                 pictureBoxCM.Image = Properties.Resources.casa;
             }
             else
             {
                 btnConnect.Tag = 0;
-                SetCcontrolEnabled(false);
+                SetControlEnabled(false);
                 label_StatusCm.Text = "Casă de marcat deconectată";
                 pictureBoxCM.Image = Properties.Resources.casad;
             }
@@ -384,45 +384,45 @@ namespace PartnerServer
                 if (data.ToString().Equals(""))
                     return;
 
-                string ss = data.ToString();
+                string deviceList = data.ToString();
                 int i = 0;
                 // Finds the last comma, then cuts the text one character after it so that anything
                 // after the last row's final field is dropped. If no comma is found past index 0,
                 // i ends at 0 and only two characters are kept.
-                for (i = ss.Length - 1; i > 0; i--)
+                for (i = deviceList.Length - 1; i > 0; i--)
                 {
-                    if (ss[i] == ',')
+                    if (deviceList[i] == ',')
                         break;
                 }
-                ss = ss.Substring(0, i + 2);
+                deviceList = deviceList.Substring(0, i + 2);
 
-                string[] ss2 = System.Text.RegularExpressions.Regex.Split(ss, "\r\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                foreach (string row in ss2)
+                string[] rows = System.Text.RegularExpressions.Regex.Split(deviceList, "\r\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                foreach (string row in rows)
                 {
-                    string[] ss3 = System.Text.RegularExpressions.Regex.Split(row, ",", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    string[] fields = System.Text.RegularExpressions.Regex.Split(row, ",", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
                     // Rows with fewer than seven fields are skipped. Columns are handle, type,
                     // host, fiscal code, clerk, enabled and connected, and "1" means Auto, True or
                     // True.
-                    if (ss3.Count() < 7)
+                    if (fields.Count() < 7)
                         continue;
 
-                    string Handle = ss3.GetValue(0).ToString();
+                    string Handle = fields.GetValue(0).ToString();
                     string Type;
-                    if (ss3.GetValue(1).ToString().Equals("1"))
+                    if (fields.GetValue(1).ToString().Equals("1"))
                         Type = "Auto";
                     else
                         Type = "Manual";
-                    string Host = ss3.GetValue(2).ToString();
-                    string Fiscode = ss3.GetValue(3).ToString();
-                    string ClerkID = ss3.GetValue(4).ToString();
+                    string Host = fields.GetValue(2).ToString();
+                    string Fiscode = fields.GetValue(3).ToString();
+                    string ClerkID = fields.GetValue(4).ToString();
                     string Enabled;
-                    if (ss3.GetValue(5).ToString().Equals("1"))
+                    if (fields.GetValue(5).ToString().Equals("1"))
                         Enabled = "True";
                     else
                         Enabled = "False";
                     string Conned;
-                    if (ss3.GetValue(6).ToString().Equals("1"))
+                    if (fields.GetValue(6).ToString().Equals("1"))
                         Conned = "True";
                     else
                         Conned = "False";
@@ -776,9 +776,9 @@ namespace PartnerServer
             // worker is idle, so command files are printed strictly one at a time.
             if (!backgroundWorker_ListareBonuri.IsBusy)
             { 
-                if (System.IO.Directory.GetFiles(directorTempBopnuri).Length > 0)
+                if (System.IO.Directory.GetFiles(directorTempBonuri).Length > 0)
                 {
-                    string[] files = System.IO.Directory.GetFiles(directorTempBopnuri);
+                    string[] files = System.IO.Directory.GetFiles(directorTempBonuri);
                     // The first file returned by the directory listing is processed.
                     // Directory.GetFiles gives no ordering guarantee, so files queued close
                     // together may print out of order.
@@ -830,9 +830,8 @@ namespace PartnerServer
                 // ignored, so one command file is queued only once.
                 if (ts.TotalMilliseconds > 300)
                 {
-                    String directorTempBonuri = directorTempBopnuri;
-                    bool AddOk = System.IO.Directory.Exists(directorTempBonuri);
-                    if (!AddOk)
+                    bool exista = System.IO.Directory.Exists(directorTempBonuri);
+                    if (!exista)
                         System.IO.Directory.CreateDirectory(directorTempBonuri);
 
                     // The queued file name is built from the hour, minute, second and millisecond
@@ -841,8 +840,8 @@ namespace PartnerServer
                     // single clash.
                     String fisierDestinatie = System.IO.Path.Combine(directorTempBonuri, DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + DateTime.Now.Millisecond.ToString());
 
-                    AddOk = System.IO.File.Exists(fisierDestinatie + ".inp");
-                    if (AddOk)
+                    exista = System.IO.File.Exists(fisierDestinatie + ".inp");
+                    if (exista)
                         fisierDestinatie = System.IO.Path.Combine(directorTempBonuri, "1" + System.IO.Path.GetFileName(fisierDestinatie));
 
                     fisierDestinatie += ".inp";
@@ -867,14 +866,12 @@ namespace PartnerServer
             bool AddOk = true;
             try
             {
-                string linie;
                 // The list is cleared first, so a read failure leaves no commands from the
                 // previous file to be replayed.
                 comenzi.Clear();
                 string[] lines = System.IO.File.ReadAllLines(fisierBonuri);
-                foreach (string l in lines)
+                foreach (string linie in lines)
                 {
-                    linie = l;
                     comenzi.Add(linie);
                 }
             }
@@ -980,19 +977,19 @@ namespace PartnerServer
                         {
                             
                             currentParam = "S";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            String s_name = tokens2[1];
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            String s_name = tokens[1];
 
                             // The name is cut to 24 characters before it is sent to the register.
                             if(s_name.Length > 24)
                                 s_name = s_name.Substring(0,24);
 
-                            String s_qty = tokens2[2];
+                            String s_qty = tokens[2];
                             double d_qty = 0;
-                            String s_amount = tokens2[3];
+                            String s_amount = tokens[3];
                             double d_amount = 0;
-                            String s_depIdx = tokens2[4];
+                            String s_depIdx = tokens[4];
                             int i_depIdx = 1;
 
                             bool test = true;
@@ -1041,18 +1038,18 @@ namespace PartnerServer
                         else if (linie.StartsWith("V;")) //VOID procedeu plu
                         {
                             currentParam = "V";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            String s_name = tokens2[1];
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            String s_name = tokens[1];
 
                             if (s_name.Length > 24)
                                 s_name = s_name.Substring(0, 24);
 
-                            String s_qty = tokens2[2];
+                            String s_qty = tokens[2];
                             double d_qty = 0;
-                            String s_amount = tokens2[3];
+                            String s_amount = tokens[3];
                             double d_amount = 0;
-                            String s_depIdx = tokens2[4];
+                            String s_depIdx = tokens[4];
                             int i_depIdx = 1;
                             bool test = true;
                             if (test)
@@ -1094,18 +1091,18 @@ namespace PartnerServer
                         else if (linie.StartsWith("VS;")) //VOID procedeu plu
                         {
                             currentParam = "VS";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            String s_name = tokens2[1];
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            String s_name = tokens[1];
 
                             if (s_name.Length > 24)
                                 s_name = s_name.Substring(0, 24);
 
-                            String s_qty = tokens2[2];
+                            String s_qty = tokens[2];
                             double d_qty = 0;
-                            String s_amount = tokens2[3];
+                            String s_amount = tokens[3];
                             double d_amount = 0;
-                            String s_depIdx = tokens2[4];
+                            String s_depIdx = tokens[4];
                             int i_depIdx = 1;
                             bool test = true;
                             if (test)
@@ -1147,17 +1144,17 @@ namespace PartnerServer
                         else if (linie.StartsWith("D;")) //DISCOUNT valoric
                         {
                             currentParam = "D";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
                             String s_discount = "";
                             double d_discount = 0;
                             // The amount is read only when the line has exactly three fields.
                             // Otherwise it stays empty, TryParse fails and the line is logged as
                             // badly formatted. The amount is in hundredths, so 600 gives 6.00.
-                            if (tokens2.Length == 3) //29;600;31.10
+                            if (tokens.Length == 3) //29;600;31.10
                                 {
-                                    s_discount = tokens2[1]; //suma
+                                    s_discount = tokens[1]; //suma
                                 }
 
                             bool test = true;
@@ -1184,14 +1181,14 @@ namespace PartnerServer
                         else if (linie.StartsWith("DV;")) //DISCOUNT valoric
                         {
                             currentParam = "DV";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
                             String s_discount = "";
                             double d_discount = 0;
-                            if (tokens2.Length == 3) //29;600;31.10
+                            if (tokens.Length == 3) //29;600;31.10
                             {
-                                s_discount = tokens2[1]; //suma
+                                s_discount = tokens[1]; //suma
                             }
 
                             bool test = true;
@@ -1225,13 +1222,13 @@ namespace PartnerServer
                         else if (linie.StartsWith("P;")) //PlATÇ
                         {
                             currentParam = "P";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
                             // Payment line format: P;payment type;amount. The amount is in
                             // hundredths, for example P;1;1250 pays 12.50 with type 1.
-                            String s_paraid = tokens2[1];
-                            String s_amount = tokens2[2];
+                            String s_paraid = tokens[1];
+                            String s_amount = tokens[2];
                             int i_paraid = 1;
                             double d_amount = 0;
                             bool test = true;
@@ -1264,10 +1261,10 @@ namespace PartnerServer
                         else if (linie.StartsWith("I;")) //suma introduse in sertar
                         {
                             currentParam = "I";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
-                            String s_amount = tokens2[1];
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
+                            String s_amount = tokens[1];
                             double d_amount = 0;
 
                             bool test = true;
@@ -1295,10 +1292,10 @@ namespace PartnerServer
                         else if (linie.StartsWith("O;")) //suma iesita din sertar
                         {
                             currentParam = "O";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
-                            String s_amount = tokens2[1];
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
+                            String s_amount = tokens[1];
                             double d_amount = 0;
 
                             bool test = true;
@@ -1324,19 +1321,19 @@ namespace PartnerServer
                         else if (linie.StartsWith("T;")) //PRINTM
                         {
                             currentParam = "T";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
-                            string s_txt = tokens2[1];
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
+                            string s_txt = tokens[1];
                             // Printed text is cut to 32 characters.
                             if (s_txt.Length > 32)
                                 s_txt = s_txt.Substring(0, 32);
 
-                            string tempo = tokens2[2];
+                            string s_index = tokens[2];
 
                             byte index = 1;
                             // If the line number does not parse, TryParse sets index to 0.
-                            byte.TryParse(tempo, out index);
+                            byte.TryParse(s_index, out index);
                             // Neither this assignment nor the post-decrement in the call below
                             // changes the value passed. The call receives the parsed number as it
                             // is.
@@ -1352,11 +1349,11 @@ namespace PartnerServer
                         else if (linie.StartsWith("TL;")) //PRINTT
                         {
                             currentParam = "TL";
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
 
-                            string s_txt = tokens2[1];
+                            string s_txt = tokens[1];
                             if (s_txt.Length > 32)
                                 s_txt = s_txt.Substring(0, 32);
 
@@ -1371,13 +1368,13 @@ namespace PartnerServer
                             int id = 0;
                             string psw = "";
 
-                            String[] tokens2;
-                            tokens2 = linie.Split(spliter);
-                            tokens2 = linie.Split(spliter);
+                            String[] tokens;
+                            tokens = linie.Split(spliter);
+                            tokens = linie.Split(spliter);
                             // A clerk id that does not parse becomes 0. The password is passed on
                             // unchanged.
-                            Int32.TryParse(tokens2[1], out id);
-                            psw = tokens2[2];
+                            Int32.TryParse(tokens[1], out id);
+                            psw = tokens[2];
 
                             if (!_Login(curHandle, id, psw))
                             {
@@ -1431,13 +1428,13 @@ namespace PartnerServer
                         if (System.IO.File.Exists(fReceiptfile))
                         {
                             string numar = "";
-                            string anul = "";
+                            string ziua = "";
                             string luna = "";
 
                             //Aflare ziua si luna
-                            anul = DateTime.Now.Day.ToString();
-                            if (anul.Length == 1)
-                                anul = "0" + anul;
+                            ziua = DateTime.Now.Day.ToString();
+                            if (ziua.Length == 1)
+                                ziua = "0" + ziua;
 
                             luna = DateTime.Now.Month.ToString();
                             if (luna.Length == 1)
@@ -1500,10 +1497,10 @@ namespace PartnerServer
         {
             try
             {
-                string Fisiergraf = System.IO.Path.Combine(Application.StartupPath, "erori.log");
+                string fisierErori = System.IO.Path.Combine(Application.StartupPath, "erori.log");
                 List<string> inregistrari = new List<string>();
                 inregistrari.Add(DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString() + " - " + operatie + " -> " + eroare);
-                System.IO.File.AppendAllLines(Fisiergraf, inregistrari.ToArray());
+                System.IO.File.AppendAllLines(fisierErori, inregistrari.ToArray());
             }
             catch (Exception ex)
             {
@@ -1605,9 +1602,8 @@ namespace PartnerServer
         /// Feeds each line of the given file to a cmd.exe with redirected input, then sends EXIT
         /// and waits. Standard output is redirected but never read.
         /// </summary>
-        private static void RunBatFile(string exefile, string workingDir)
+        private static void RunBatFile(string batFile, string workingDir)
         {
-            string file = exefile; // path to the file to extract the commands from.
             ProcessStartInfo startInfo = new ProcessStartInfo("cmd.exe");
             startInfo.UseShellExecute = false;
             startInfo.RedirectStandardOutput = true;
@@ -1616,7 +1612,7 @@ namespace PartnerServer
             startInfo.WorkingDirectory = workingDir; // set the working directory
             Process p = Process.Start(startInfo);
 
-            System.IO.StreamReader fileReader = System.IO.File.OpenText(file);
+            System.IO.StreamReader fileReader = System.IO.File.OpenText(batFile);
             System.IO.StreamReader outputReader = p.StandardOutput;
             System.IO.StreamWriter inputWriter = p.StandardInput;
 
@@ -1627,7 +1623,7 @@ namespace PartnerServer
 
             fileReader.Close();
             string completed = "# {0} run successfully. Exiting";
-            inputWriter.WriteLine(String.Format(completed, file));
+            inputWriter.WriteLine(String.Format(completed, batFile));
             inputWriter.WriteLine("EXIT");
             p.WaitForExit();
             p.Close();
