@@ -1,7 +1,0 @@
-namespace Telbetec.ConUtils
-{
-}
-namespace Telbetec.EvsafenApp
-{
-	
-}

@@ -1,6 +1,0 @@
-using Telbetec.RalriNex;
-using Telbetec.ConUtils;
-
-namespace Telbetec.EvsafenApp
-{
-}

@@ -1,6 +1,0 @@
-using Telbetec.RalriNex;
-using Telbetec.EvsafenApp;
-
-namespace Telbetec.EvsafenApp
-{
-}
