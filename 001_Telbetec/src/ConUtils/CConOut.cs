@@ -16,7 +16,7 @@ namespace Telbetec.ConUtils
     /// </summary>
     static CConOut()
     {
-      const string execFileName = "log.cfg";
+      const string cfgExtension = "log.cfg";
       s_SubstChars = new string[32];
       s_SubstDef = new string[32];
       for (int indx = 0; indx < s_SubstChars.Length; indx++)
@@ -32,18 +32,18 @@ namespace Telbetec.ConUtils
       string execName = Assembly.GetExecutingAssembly().Location;
       // Swaps the last three characters of the assembly path for "log.cfg", so "x.exe" becomes
       // "x.log.cfg".
-      execName = execName.Substring(0, execName.Length - 3) + execFileName;
+      execName = execName.Substring(0, execName.Length - 3) + cfgExtension;
       using (CDataFile rdFile = new CDataFile())
       {
         if (rdFile.OpenFile(execName) == eGRetVal.AllOk)
         {
           int indx = 0;
-          string testFile;
+          string strLine;
           // Each line replaces the substitute for the next control code in order from 0. Extra
           // lines beyond 32 are ignored, and a shorter file keeps the defaults for the rest.
-          while (rdFile.ReadLine(out testFile))
+          while (rdFile.ReadLine(out strLine))
           {
-            s_SubstDef[indx] = testFile;
+            s_SubstDef[indx] = strLine;
             indx++;
             if (indx >= s_SubstDef.Length)
               break;

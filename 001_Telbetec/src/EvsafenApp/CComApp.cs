@@ -298,7 +298,7 @@ namespace Telbetec.EvsafenApp
                                 // An /rsp destination set before /mode is a separate object from
                                 // the source. It is kept and the new class's destination is
                                 // discarded, so switch order does not lose the response file.
-                                if (this.m_DataDestination != null && (object)(this.m_DataSource) != (object)(this.m_DataDestination))
+                                if (this.m_DataDestination != null && this.m_DataSource != this.m_DataDestination)
                                 {
                                     IDataDestination DestTmp = this.m_DataDestination;
                                     this.m_DataFileClass.GetInterfaces(out this.m_DataTableIO, out this.m_DataSource, out this.m_DataDestination);
@@ -367,7 +367,7 @@ namespace Telbetec.EvsafenApp
                                 // Musiet sa jednat rovnakych objektov, pretoze vstup je aj vystup
                                 // a nie je mozne nastavit subor s odpovedami, ak vobec nepozadam o odpoved
                             {
-                                if ((object)(this.m_DataSource) != (object)(this.m_DataDestination))
+                                if (this.m_DataSource != this.m_DataDestination)
                                 {
                                     return SetLastError(eAppErrors.DuplicateCmdLineParams, strLine, false);
                                 }
@@ -1027,7 +1027,7 @@ namespace Telbetec.EvsafenApp
             { this.m_DataDestination.CloseTable(); }
             if (this.m_DataSource != null)
             { this.m_DataSource.CloseTable(); }
-            if (this.m_DataDestination != null && (object)(this.m_DataSource) != (object)(this.m_DataDestination))
+            if (this.m_DataDestination != null && this.m_DataSource != this.m_DataDestination)
             { this.m_DataDestination.Dispose(); }
             if (this.m_DataLog != null)
             {

@@ -21,7 +21,7 @@ namespace Telbetec.EvsafenApp
       // A null or empty text prints a blank line with no indent.
       if ((f_DisplayLine == null) || (f_DisplayLine == ""))
       {
-        DisplayLine((string)null, f_NewLine);
+        DisplayLine(null, f_NewLine);
         return;
       }
       // Level 0 means "use the current block level", so a line cannot be forced to zero indent

@@ -628,10 +628,10 @@ namespace Telbetec.EvsafenApp
                     {
                         // In write mode an empty first line is accepted only when it is also the
                         // last line, so an empty existing file passes.
-                        bool b2 = !dFile.ReadLine(out csv_Line);
+                        bool bEmptyFile = !dFile.ReadLine(out csv_Line);
                         dFile.Close();
                         dFile.Dispose();
-                        return b2;
+                        return bEmptyFile;
                     }
                 }
 
@@ -673,35 +673,35 @@ namespace Telbetec.EvsafenApp
         /// </summary>
         protected virtual bool TestHeader(string f_HeaderLine)
         {
-            bool b1 = false;
+            bool bQuoted = false;
             if (m_StringSeparator != null)
             {
-                b1 = f_HeaderLine.StartsWith(m_StringSeparator);
+                bQuoted = f_HeaderLine.StartsWith(m_StringSeparator);
             }
 
-            string s1 = f_HeaderLine;
-            if (b1)
+            string strRest = f_HeaderLine;
+            if (bQuoted)
             {
-                s1 = s1.Substring(m_StringSeparator.Length);
+                strRest = strRest.Substring(m_StringSeparator.Length);
             }
 
-            string s2 = null;
-            if (s1.Length >= m_RecordID.Length)
+            string strRecordId = null;
+            if (strRest.Length >= m_RecordID.Length)
             {
-                s2 = s1.Substring(0, m_RecordID.Length).ToUpper();
+                strRecordId = strRest.Substring(0, m_RecordID.Length).ToUpper();
             }
             bool Err = true;
             // The raw line is kept even when the header is rejected.
             m_FirstDataLine = f_HeaderLine;
-            if (s2 == m_RecordID)
+            if (strRecordId == m_RecordID)
             {
-                s1 = s1.Substring(m_RecordID.Length);
+                strRest = strRest.Substring(m_RecordID.Length);
                 bool bSepOk = true;
-                if (b1)
+                if (bQuoted)
                 {
-                    if (s1.StartsWith(m_StringSeparator))
+                    if (strRest.StartsWith(m_StringSeparator))
                     {
-                        s1 = s1.Substring(m_StringSeparator.Length);
+                        strRest = strRest.Substring(m_StringSeparator.Length);
                     }
                     else
                     {
@@ -709,10 +709,10 @@ namespace Telbetec.EvsafenApp
                     }
                 }
 
-                if (bSepOk && s1.StartsWith(m_ItemSeparator))
+                if (bSepOk && strRest.StartsWith(m_ItemSeparator))
                 {
                     Err = false;
-                    m_CurrentHeader = s1.Substring(m_ItemSeparator.Length);
+                    m_CurrentHeader = strRest.Substring(m_ItemSeparator.Length);
                 }
             }
 
@@ -880,14 +880,14 @@ namespace Telbetec.EvsafenApp
                 }
             }
 
-            bool b1;
+            bool bWritten;
             if (m_bTestAddInputIndexes)
             {
-                b1 = WriteLine(f_RecordIndex + m_ItemSeparator + f_RecordData);
+                bWritten = WriteLine(f_RecordIndex + m_ItemSeparator + f_RecordData);
             }
             else
             {
-                b1 = WriteLine(f_RecordData);
+                bWritten = WriteLine(f_RecordData);
             }
 
             // The check runs before the counter increments, so a flush happens after records 1,
@@ -898,7 +898,7 @@ namespace Telbetec.EvsafenApp
                 FlushDataFile();
             }
             m_CurrentLine++;
-            return b1;
+            return bWritten;
         }
 
         /// <summary>
@@ -998,14 +998,14 @@ namespace Telbetec.EvsafenApp
                 }
             }
 
-            bool b1 = WriteLine(f_RecordData);
+            bool bWritten = WriteLine(f_RecordData);
 
             if ((m_CurrentLine % 100) == 0)
             {
                 FlushDataFile();
             }
             m_CurrentLine++;
-            return b1;
+            return bWritten;
         }
 
         #endregion Service methods
@@ -1077,14 +1077,14 @@ namespace Telbetec.EvsafenApp
 
         public virtual bool SetDataLine(string f_RecordIndex, string f_RecordData)
         {
-            bool b1 = WriteLine(f_RecordData);
+            bool bWritten = WriteLine(f_RecordData);
 
             if ((m_CurrentLine % 100) == 0)
             {
                 FlushDataFile();
             }
             m_CurrentLine++;
-            return b1;
+            return bWritten;
         }
 
         /// <summary>
@@ -1155,20 +1155,20 @@ namespace Telbetec.EvsafenApp
             if (f_EcrClass != null)
             {
                 // set POS character encoding
-                string s2;
-                if (f_EcrClass.GetConfigValue("ecr_encoding", out s2) == eGRetVal.AllOk)
+                string strValue;
+                if (f_EcrClass.GetConfigValue("ecr_encoding", out strValue) == eGRetVal.AllOk)
                 {
-                    f_Encoding = s2;
+                    f_Encoding = strValue;
                 }
 
-                if (f_EcrClass.GetConfigValue("dec_sep", out s2) == eGRetVal.AllOk)
+                if (f_EcrClass.GetConfigValue("dec_sep", out strValue) == eGRetVal.AllOk)
                 {
-                    m_DecimalSeparator = s2;
+                    m_DecimalSeparator = strValue;
                 }
 
-                if (f_EcrClass.GetConfigValue("th_sep", out s2) == eGRetVal.AllOk)
+                if (f_EcrClass.GetConfigValue("th_sep", out strValue) == eGRetVal.AllOk)
                 {
-                    m_Th_Separator = s2;
+                    m_Th_Separator = strValue;
                 }
 
                 // EDF is passed to the POS untransformed, while CSV and XML set this to "0".
@@ -1275,21 +1275,21 @@ namespace Telbetec.EvsafenApp
         /// </summary>
         protected override bool TestHeader(string f_HeaderLine)
         {
-            string s1 = f_HeaderLine;
-            string s2 = null;
-            if (m_TableName != null && s1.Length >= m_TableName.Length)
+            string strRest = f_HeaderLine;
+            string strTableName = null;
+            if (m_TableName != null && strRest.Length >= m_TableName.Length)
             {
-                s2 = s1.Substring(0, m_TableName.Length).ToUpper();
+                strTableName = strRest.Substring(0, m_TableName.Length).ToUpper();
             }
             bool Err = true;
             m_FirstDataLine = f_HeaderLine;
-            if (s2 != null && s2 == m_TableName.ToUpper())
+            if (strTableName != null && strTableName == m_TableName.ToUpper())
             {
-                s1 = s1.Substring(m_TableName.Length);
-                if (s1.StartsWith(m_ItemSeparator))
+                strRest = strRest.Substring(m_TableName.Length);
+                if (strRest.StartsWith(m_ItemSeparator))
                 {
                     Err = false;
-                    m_CurrentHeader = s1.Substring(m_ItemSeparator.Length);
+                    m_CurrentHeader = strRest.Substring(m_ItemSeparator.Length);
                 }
             }
 

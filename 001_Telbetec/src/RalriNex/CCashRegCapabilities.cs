@@ -192,12 +192,12 @@ namespace Telbetec.RalriNex
         //--------------------------------------------------
         public IEnumerator<KeyValuePair<string, String>> GetEnumerator()
         {
-            return new MyEnum(this);
+            return new CCapabilitiesEnumerator(this);
         }
         //--------------------------------------------------
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return new MyEnum(this);
+            return new CCapabilitiesEnumerator(this);
         }
         //--------------------------------------------------
         private class CCashRegCapabilitiesDebuger
@@ -214,13 +214,13 @@ namespace Telbetec.RalriNex
             }
         };
         //--------------------------------------------------
-        private class MyEnum : IEnumerator<KeyValuePair<string, String>>
+        private class CCapabilitiesEnumerator : IEnumerator<KeyValuePair<string, String>>
         {
             int position = 0;
             String[] data;
 
             //--------------------------------------------------
-            public MyEnum(CCashRegCapabilities rootClass)
+            public CCapabilitiesEnumerator(CCashRegCapabilities rootClass)
             {
                 // The enumerator works on a copy of the lines, so a later reload does not change
                 // an enumeration that is already running.

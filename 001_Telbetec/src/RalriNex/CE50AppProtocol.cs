@@ -362,8 +362,8 @@ namespace Telbetec.RalriNex
 				result = eGRetVal.ConfigDataError;
 			if (result == eGRetVal.AllOk)
 			{
-				string[] s1 = tableDef.Split(new char[] { '|' });
-				switch (s1.Length)
+				string[] tableDefParts = tableDef.Split(new char[] { '|' });
+				switch (tableDefParts.Length)
 				{
 				case 1:
 					f_CommName = f_UserName.ToUpper();
@@ -371,8 +371,8 @@ namespace Telbetec.RalriNex
 					return result;
 
 				case 2:
-					f_CommName = s1[0];
-					f_IdentFile = s1[1];
+					f_CommName = tableDefParts[0];
+					f_IdentFile = tableDefParts[1];
 					if (string.IsNullOrEmpty(f_CommName) || string.IsNullOrEmpty(f_IdentFile))
 					{
 						result = eGRetVal.ConfigDataError;
@@ -1305,7 +1305,7 @@ namespace Telbetec.RalriNex
 					return LeaveFunction(cFncLev, SetLastError(eGRetVal.IncorectEcrReply, '\"' + f_RecordData + '\"'), (s.Length).ToString());
 			}
 
-			string s2 = f_RecordData;
+			string rawRecord = f_RecordData;
 			result = m_HeaderData.SetDataFromEcr(f_RecordData);
 			if (result != eGRetVal.AllOk)
 				SetLastError(result, f_RecordData);
@@ -1322,9 +1322,9 @@ namespace Telbetec.RalriNex
 					result = m_RawDataFile.CreateFile(recFormat < 3);
 				}
 				if (result == eGRetVal.AllOk)
-					result = m_RawDataFile.WriteLine(s2);
+					result = m_RawDataFile.WriteLine(rawRecord);
 				else
-					m_RawDataFile.WriteLine(s2);
+					m_RawDataFile.WriteLine(rawRecord);
 			}
 
 			return LeaveFunction(cFncLev, result, f_RecordData);
@@ -1611,23 +1611,23 @@ namespace Telbetec.RalriNex
 
 			if (ro == null)
 				return false;
-			string[] s1 = ro.Split(';');
-			if (s1 == null)
+			string[] roEntries = ro.Split(';');
+			if (roEntries == null)
 				return false;
 
 			string roString = nRecordIndex.ToString();
-			foreach (var s2 in s1)
+			foreach (var roEntry in roEntries)
 			{
-				if (string.IsNullOrEmpty(s2)) continue;
+				if (string.IsNullOrEmpty(roEntry)) continue;
 				// "$NAME" entries mark as read-only the record whose index equals the count of the
 				// named table; plain entries are literal indices separated by semicolons.
-				if (s2.StartsWith("$"))
+				if (roEntry.StartsWith("$"))
 				{
 					if (GetMaxRecorClass == null) return true;
-					if (GetMaxRecorClass.GetValue(s2.Substring(1)) != nRecordIndex) continue;
+					if (GetMaxRecorClass.GetValue(roEntry.Substring(1)) != nRecordIndex) continue;
 					return true;
 				}
-				if (s2 == roString)
+				if (roEntry == roString)
 					return true;
 			}
 			return false;
@@ -1640,14 +1640,14 @@ namespace Telbetec.RalriNex
 			// StartCommunication runs before any early return, so every exit path below must reach
 			// EndCommunication to keep the busy state balanced.
 			StartCommunication();
-			const CAppProtocol.eFunctionLevel cXF = CAppProtocol.eFunctionLevel.Internal1;
-			EnterFunction(cXF, "SendReceivePacket", f_SendPacketType, f_SendPacketData);
+			const CAppProtocol.eFunctionLevel cFncLev = CAppProtocol.eFunctionLevel.Internal1;
+			EnterFunction(cFncLev, "SendReceivePacket", f_SendPacketType, f_SendPacketData);
 
 			f_RcvPacketData = null;
 			if (IsAborted())
 			{
 				EndCommunication();
-				return LeaveFunction(cXF, eGRetVal.CommunicationAborted);
+				return LeaveFunction(cFncLev, eGRetVal.CommunicationAborted);
 			}
 
 			string sSendData;
@@ -1662,7 +1662,7 @@ namespace Telbetec.RalriNex
 			if (eRet != eGRetVal.AllOk)
 			{
 				EndCommunication();
-				return LeaveFunction(cXF, eRet, f_RcvPacketData, "(StrToBinArray)");
+				return LeaveFunction(cFncLev, eRet, f_RcvPacketData, "(StrToBinArray)");
 			}
 
 			eRet = m_LinkProtocol.SendApplicationReqestPacket(0, sendData);
@@ -1670,7 +1670,7 @@ namespace Telbetec.RalriNex
 			{
 				SetLastError(eRet, m_LinkProtocol.ErrorMessage);
 				EndCommunication();
-				return LeaveFunction(cXF, eRet, f_RcvPacketData, "(SendApplicationReqestPacket)");
+				return LeaveFunction(cFncLev, eRet, f_RcvPacketData, "(SendApplicationReqestPacket)");
 			}
 
 			int type = 0;
@@ -1682,17 +1682,17 @@ namespace Telbetec.RalriNex
 			{
 				SetLastError(eRet, m_LinkProtocol.ErrorMessage);
 				EndCommunication();
-				return LeaveFunction(cXF, eRet, f_RcvPacketData, "(GetApplicationPacketData)");
+				return LeaveFunction(cFncLev, eRet, f_RcvPacketData, "(GetApplicationPacketData)");
 			}
 
 			eRet = m_TextDataConvert.BinToStr(recData, 0, recDataCount, out f_RcvPacketData);
 			if (eRet != eGRetVal.AllOk)
 			{
 				EndCommunication();
-				return LeaveFunction(cXF, eRet, f_RcvPacketData, "(BinToStr)");
+				return LeaveFunction(cFncLev, eRet, f_RcvPacketData, "(BinToStr)");
 			}
 
-			string s1 = "(f_RcvPacketData = '" + f_RcvPacketData + "')";
+			string strLogInfo = "(f_RcvPacketData = '" + f_RcvPacketData + "')";
 			if (f_RcvPacketData != null)
 			{
 				sSendData = f_SendPacketType + "\tRSP\t";
@@ -1702,7 +1702,7 @@ namespace Telbetec.RalriNex
 					// reply, which is expected to be the trailing newline; a reply that does not
 					// start with the echoed prefix is reported as an incorrect reply.
 					f_RcvPacketData = f_RcvPacketData.Substring(sSendData.Length, f_RcvPacketData.Length - sSendData.Length - 1);
-					s1 = null;
+					strLogInfo = null;
 				}
 				else
 				{
@@ -1714,7 +1714,7 @@ namespace Telbetec.RalriNex
 				eRet = eGRetVal.IncorectEcrReply;
 			}
 			EndCommunication();
-			return LeaveFunction(cXF, eRet, f_RcvPacketData, s1);
+			return LeaveFunction(cFncLev, eRet, f_RcvPacketData, strLogInfo);
 		} // SendReceivePacket
 
 		protected eGRetVal SendReceivePacket(string f_SendPacketType, string f_SendPacketData, out string f_RcvPacketData)
@@ -1784,13 +1784,13 @@ namespace Telbetec.RalriNex
 				return eGRetVal.IncorectEcrReply;
 
 			string sErrNum;
-			int i0 = f_RcvPacket.IndexOf('\t');
+			int iTabPos = f_RcvPacket.IndexOf('\t');
 			// Without a tab the whole reply is taken as the code and the payload becomes null, so
 			// callers must expect a null data part on success.
-			if ((i0 > 0) && (i0 < f_RcvPacket.Length))
+			if ((iTabPos > 0) && (iTabPos < f_RcvPacket.Length))
 			{
-				sErrNum = f_RcvPacket.Substring(0, i0);
-				f_RcvPacket = f_RcvPacket.Substring(i0 + 1);
+				sErrNum = f_RcvPacket.Substring(0, iTabPos);
+				f_RcvPacket = f_RcvPacket.Substring(iTabPos + 1);
 			}
 			else
 			{
@@ -2971,18 +2971,18 @@ namespace Telbetec.RalriNex
 
 				if (infoHeader != null)
 				{ // Simple base class
-					CHeaderDataList hd = new CHeaderDataList(BaseClass.m_HeaderData);
-					hd.OpenTable(TableInfo, null);
-					result = hd.SetUserHeader(infoHeader, BaseClass.GetMaxRecorClass);
-					hd.SetDataWithHeader(data, FullInfoString, null);
-					hd.SetData("fiscal_type", IsFiscal ? "fiscal" : "non fiscal");
-					hd.SetData("fiscal", IsFiscal ? "1" : "0");
+					CHeaderDataList infoList = new CHeaderDataList(BaseClass.m_HeaderData);
+					infoList.OpenTable(TableInfo, null);
+					result = infoList.SetUserHeader(infoHeader, BaseClass.GetMaxRecorClass);
+					infoList.SetDataWithHeader(data, FullInfoString, null);
+					infoList.SetData("fiscal_type", IsFiscal ? "fiscal" : "non fiscal");
+					infoList.SetData("fiscal", IsFiscal ? "1" : "0");
 
-					string s = GetEcrName();
-					hd.SetData("dev_name", s);
-					hd.SetData("ecr_name", s);
-					hd.SetData("ecr_type", EcrType);
-					infoData = hd.GetDataForUser(null);
+					string ecrName = GetEcrName();
+					infoList.SetData("dev_name", ecrName);
+					infoList.SetData("ecr_name", ecrName);
+					infoList.SetData("ecr_type", EcrType);
+					infoData = infoList.GetDataForUser(null);
 				}
 				else
 					BaseClass.m_HeaderData.ConvertHeaderForUser(data, out infoData);

@@ -520,7 +520,6 @@ namespace Telbetec.RalriNex
         public static eGRetVal ProcessVariableValue(String StrValue, out Int32 f_nValue, IGetValueByType f_Reference)
         {
             Boolean iPlus;
-            String[] iLimits;
             Int32 MinValue, MaxValue;
 
             try
