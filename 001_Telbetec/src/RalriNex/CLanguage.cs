@@ -114,8 +114,8 @@ namespace Telbetec.RalriNex
    StringBuilder Text=new StringBuilder(f_Text.Length*2);
    Text.Append(f_Text);
 
+   bool LastTwoWereUpperCase=false;
    bool LastWasUpperCase=false;
-   bool LastWasUnderScore=false;
 
    //.....................................................................
    for(int I=0;I<Text.Length;I++)
@@ -126,32 +126,32 @@ namespace Telbetec.RalriNex
     if(C=='_')
     {
      Text[I]=' ';
-     LastWasUnderScore=false;
+     LastWasUpperCase=false;
     }
     //..................................................................
     else if(C>='A' && C<='Z')
     {
      // A space goes before an uppercase letter unless the previous character was uppercase, e.g.
      // "AllOk" becomes "All Ok".
-     if(I>0 && !LastWasUnderScore)
+     if(I>0 && !LastWasUpperCase)
      {
       Text.Insert(I,' ');
       I++;
      }
-     LastWasUpperCase=LastWasUnderScore;
-     LastWasUnderScore=true;
+     LastTwoWereUpperCase=LastWasUpperCase;
+     LastWasUpperCase=true;
     }//if(C>='A' && C<='Z')
     //..................................................................
     else
     {
-     if(LastWasUpperCase)
+     if(LastTwoWereUpperCase)
      {
       // Before a lowercase letter the last capital starts the word: "XMLReport" gives "XML Report".
       Text.Insert(C>='a' && C<='z' ? I-1 : I,' ');
       I++;
-      LastWasUpperCase=false;
+      LastTwoWereUpperCase=false;
      }
-     LastWasUnderScore=false;
+     LastWasUpperCase=false;
     }
     //..................................................................
    }//for

@@ -168,15 +168,15 @@ namespace Telbetec.RalriNex
                 string list = m_CashRegisterList[p];
                 string[] props = list.Split('|');
 
-                int temp;
+                int ecrUID;
                 try {
-                    temp = int.Parse(props[0]);
+                    ecrUID = int.Parse(props[0]);
                 }
                 catch {
                     continue;
                 }
 
-                if (f_TypeUID == (eCashRegisterUID)temp)
+                if (f_TypeUID == (eCashRegisterUID)ecrUID)
                     return (p+1);
             }
 
